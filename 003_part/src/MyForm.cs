@@ -1,0 +1,49 @@
+using System;
+using System.Windows.Forms;
+
+/// <summary>
+/// One-off migration that renames the keys "sauce" and "histry" in .ini settings files, rewriting
+/// each file in Shift_JIS.
+/// </summary>
+class MyForm : Form {
+	public MyForm() {
+		add();
+	}
+	void add() {
+		string dirpath;
+		dirpath = Program.filepath;
+		string[] files;
+		files = System.IO.Directory.GetFiles(dirpath,"*.ini");
+		foreach (var file in files) {
+			string xml;
+			xml = SetFile.load(file,"Shift_JIS");
+			// Replace is plain text, so the keys are also changed inside values or longer words.
+			xml = xml.Replace("sauce","source");
+			xml = xml.Replace("histry","history");
+			SetFile.save(file,xml,"Shift_JIS");
+		}
+		dirpath = Program.folder+@"\text";
+		files = System.IO.Directory.GetFiles(dirpath,"*.ini");
+		foreach (var file in files) {
+			string xml;
+			xml = SetFile.load(file,"Shift_JIS");
+			xml = xml.Replace("sauce","source");
+			xml = xml.Replace("histry","history");
+			SetFile.save(file,xml,"Shift_JIS");
+		}
+		dirpath = Program.folder+@"\storage";
+		// Only direct subfolders of storage are scanned. Files in storage itself or nested deeper
+		// stay unchanged.
+		string[] stoDirectories = System.IO.Directory.GetDirectories(dirpath);
+		foreach (var stoDirectory in stoDirectories) {
+			files = System.IO.Directory.GetFiles(stoDirectory,"*.ini");
+			foreach (var file in files) {
+				string xml;
+				xml = SetFile.load(file,"Shift_JIS");
+				xml = xml.Replace("sauce","source");
+				xml = xml.Replace("histry","history");
+				SetFile.save(file,xml,"Shift_JIS");
+			}
+		}
+	}
+}
