@@ -136,6 +136,7 @@ class MyForm : Form
     public void SetTimer()
     {
         this.timer = new System.Timers.Timer();
+        this.timer.SynchronizingObject = this;
         this.timer.Elapsed  += new  System.Timers.ElapsedEventHandler( MyTimer );
         this.timer.Interval = 500;  // 500ミリ秒
         this.timer.AutoReset = true;          // 継続してタイマーを実行するならTrue

@@ -150,13 +150,14 @@ class PageSearch : Form
     public void SetTimer()
     {
         timer = new System.Timers.Timer();
+        timer.SynchronizingObject = this;
         timer.Elapsed += new System.Timers.ElapsedEventHandler(MyTimer);
         timer.Interval = 30;
         timer.AutoReset = true;
     }
 
     /// <summary>
-    /// Runs every 30 ms on a worker thread until tool\tmp.html exists; the file's existence is the
+    /// Runs every 30 ms on the form's thread until tool\tmp.html exists; the file's existence is the
     /// only sign the download finished, so a leftover file from an earlier run ends the wait at
     /// once.
     /// </summary>

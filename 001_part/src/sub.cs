@@ -341,6 +341,7 @@ class Writer : Form{
 	public void SetTimer()
 	{
 		timer = new System.Timers.Timer();
+		timer.SynchronizingObject = this;
 		// 30ミリ秒ごとに指定したイベントハンドラを実行する
 		timer.Elapsed += new System.Timers.ElapsedEventHandler(MyTimer);
 		timer.Interval = 30;
@@ -582,6 +583,7 @@ class Bookmark : Form{
 	public void SetTimer()
 	{
 		timer = new System.Timers.Timer();
+		timer.SynchronizingObject = this;
 		// 30ミリ秒ごとに指定したイベントハンドラを実行する
 		timer.Elapsed += new System.Timers.ElapsedEventHandler(MyTimer);
 		timer.Interval = 30;

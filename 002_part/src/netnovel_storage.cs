@@ -91,6 +91,7 @@ class MyForm : Form {
 
     public void SetTimer() {
         timer = new System.Timers.Timer();
+        timer.SynchronizingObject = this;
         timer.Elapsed += new ElapsedEventHandler(this.MyTimer);
         timer.Interval = 500;
         timer.AutoReset = true;

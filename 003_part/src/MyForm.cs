@@ -20,7 +20,7 @@ class MyForm : Form {
 			// Replace is plain text, so the keys are also changed inside values or longer words.
 			xml = xml.Replace("sauce","source");
 			xml = xml.Replace("histry","history");
-			SetFile.save(file,xml,"Shift_JIS");
+			SetFile.sSave(file,xml);
 		}
 		dirpath = Program.folder+@"\text";
 		files = System.IO.Directory.GetFiles(dirpath,"*.ini");
@@ -29,7 +29,7 @@ class MyForm : Form {
 			xml = SetFile.load(file,"Shift_JIS");
 			xml = xml.Replace("sauce","source");
 			xml = xml.Replace("histry","history");
-			SetFile.save(file,xml,"Shift_JIS");
+			SetFile.sSave(file,xml);
 		}
 		dirpath = Program.folder+@"\storage";
 		// Only direct subfolders of storage are scanned. Files in storage itself or nested deeper
@@ -42,7 +42,7 @@ class MyForm : Form {
 				xml = SetFile.load(file,"Shift_JIS");
 				xml = xml.Replace("sauce","source");
 				xml = xml.Replace("histry","history");
-				SetFile.save(file,xml,"Shift_JIS");
+				SetFile.sSave(file,xml);
 			}
 		}
 	}
