@@ -6,6 +6,8 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 // Test helper: a fresh copy of the program folder out/ for each test, and the suite's exes
 // loaded as assemblies, driven through their own (private) members.
 public class Suite : IDisposable
@@ -18,16 +20,111 @@ public class Suite : IDisposable
     {
         Dir = Path.Combine(Path.GetTempPath(), "nn" + Guid.NewGuid().ToString("N").Substring(0, 8));
         Copy(Out, Dir);
+        File.Copy(Path.Combine(Out, "..", "001_part", "netnovel_setings.ini"), Path.Combine(Dir, "netnovel_setings.ini"), true);
     }
 
-    static void Copy(string from, string to)
+    public const string Site = "http://127.0.0.1:8931/";
+
+    // A registered work: data\<title>.ini (or another folder's) and its folder.
+    public string Work(string folder, string title, string id, string allpage = "3", string writer = "")
+    {
+        Directory.CreateDirectory(Path.Combine(Dir, folder, title));
+        Ini(folder + "/" + title + ".ini", "[source]\ntitle=" + title + "\nwriter=" + writer + "\nURL=" + Site + id + "/\ntype=連載\nallpage=" + allpage + "\npage=1\ncursor=0\n");
+        return Path.Combine(Dir, folder, title + ".ini");
+    }
+
+    // Reads a key through the program's own IniFile.
+    public string IniKey(string file, string section, string key)
+    {
+        object ini = Activator.CreateInstance(Exe("netnovel_main.exe").GetType("IniFile"), Path.Combine(Dir, file));
+        return (string)ini.GetType().GetProperty("Item").GetValue(ini, new object[] { section, key });
+    }
+
+    // The main form, started as Program.Main does with argument sw; the keyword page is taken
+    // as already fetched today unless fetch is set.
+    public Form Main(string sw = "0", bool fetch = false)
+    {
+        Set(Exe("netnovel_main.exe").GetType("Program"), "sw", sw);
+        if (!fetch)
+        {
+            File.WriteAllText(Path.Combine(Dir, "keyword.html"), "<div class=\"keywords\"><ul><li><a href=\"" + Site + "search?word=%E7%8C%AB&keyword=1\">猫</a></li></ul></div>");
+            string ini = Read("netnovel_setings.ini").Replace("date=\r\n", "date=" + DateTime.Now.ToString("yyyy/MM/dd") + "\r\n");
+            File.WriteAllText(Path.Combine(Dir, "netnovel_setings.ini"), ini, Sjis);
+        }
+        Form f = (Form)Create("netnovel_main.exe", "MyForm");
+        f.Show();
+        return f;
+    }
+
+    public Form Storage(string fol, string sw = "0")
+    {
+        Set(Exe("netnovel_storage.exe").GetType("Program"), "sw", sw);
+        string ini = Read("netnovel_setings.ini").Replace("storage=all", "storage=" + fol);
+        File.WriteAllText(Path.Combine(Dir, "netnovel_setings.ini"), ini, Sjis);
+        Form f = (Form)Create("netnovel_storage.exe", "MyForm");
+        f.Show();
+        return f;
+    }
+
+    public static string[] Items(object form, string list = "lb1")
+    {
+        ListBox lb = (ListBox)Get(form, list);
+        string[] items = new string[lb.Items.Count];
+        lb.Items.CopyTo(items, 0);
+        return items;
+    }
+
+    public static void Select(object form, int row, string list = "lb1")
+    {
+        ((ListBox)Get(form, list)).SelectedIndex = row;
+    }
+
+    // Runs each step on the next form of its type that shows, from a timer of the test's own,
+    // so that steps run inside the program's modal dialogs; Wait() pumps until all have run.
+    System.Collections.Generic.Queue<Tuple<string, Action<Form>>> steps = new System.Collections.Generic.Queue<Tuple<string, Action<Form>>>();
+    System.Windows.Forms.Timer stepTimer;
+
+    public void On(string type, Action<Form> act)
+    {
+        steps.Enqueue(Tuple.Create(type, act));
+        if (stepTimer != null) return;
+        stepTimer = new System.Windows.Forms.Timer();
+        stepTimer.Interval = 50;
+        stepTimer.Tick += delegate
+        {
+            if (steps.Count == 0) return;
+            foreach (Form f in Application.OpenForms)
+            {
+                if (f.GetType().Name == steps.Peek().Item1 && f.Visible && !f.IsDisposed)
+                {
+                    stepTimer.Stop();
+                    steps.Dequeue().Item2(f);
+                    stepTimer.Start();
+                    return;
+                }
+            }
+        };
+        stepTimer.Start();
+    }
+
+    public void Wait()
+    {
+        Until(() => steps.Count == 0, 40000);
+        stepTimer.Stop();
+        stepTimer = null;
+    }
+
+    // Copies the programs and the folder layout of out/, but none of the works.
+    static void Copy(string from, string to, bool works = false)
     {
         Directory.CreateDirectory(to);
         foreach (string f in Directory.GetFiles(from))
-            if (!f.EndsWith(".html")) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+            if (!works && !f.EndsWith(".ini") && !f.EndsWith(".html")) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
         foreach (string d in Directory.GetDirectories(from))
-            if (Path.GetFileName(d) != "data" && Path.GetFileName(d) != "text") Copy(d, Path.Combine(to, Path.GetFileName(d)));
-            else Directory.CreateDirectory(Path.Combine(to, Path.GetFileName(d)));
+        {
+            string name = Path.GetFileName(d);
+            if (!works) Copy(d, Path.Combine(to, name), name == "data" || name == "text" || Path.GetFileName(from) == "storage");
+        }
     }
 
     public void Dispose()
