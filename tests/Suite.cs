@@ -83,6 +83,7 @@ public class Suite : IDisposable
     // so that steps run inside the program's modal dialogs; Wait() pumps until all have run.
     System.Collections.Generic.Queue<Tuple<string, Action<Form>>> steps = new System.Collections.Generic.Queue<Tuple<string, Action<Form>>>();
     System.Windows.Forms.Timer stepTimer;
+    Exception failure;
 
     public void On(string type, Action<Form> act)
     {
@@ -98,7 +99,16 @@ public class Suite : IDisposable
                 if (f.GetType().Name == steps.Peek().Item1 && f.Visible && !f.IsDisposed)
                 {
                     stepTimer.Stop();
-                    steps.Dequeue().Item2(f);
+                    try
+                    {
+                        steps.Dequeue().Item2(f);
+                    }
+                    catch (Exception ex)
+                    {
+                        failure = ex;
+                        steps.Clear();
+                        f.Dispose();
+                    }
                     stepTimer.Start();
                     return;
                 }
@@ -112,6 +122,7 @@ public class Suite : IDisposable
         Until(() => steps.Count == 0, 40000);
         stepTimer.Stop();
         stepTimer = null;
+        if (failure != null) throw new Exception("step failed", failure);
     }
 
     // Copies the programs and the folder layout of out/, but none of the works.

@@ -802,6 +802,7 @@ class MyForm : Form
             return;
         }
         if( e.Control && e.KeyCode == Keys.P){
+            pageSearch();
             return;
         }
         if( e.Shift && e.KeyCode == Keys.Tab){
