@@ -79,11 +79,18 @@ class Program
             // Drops lines holding only spaces or tabs.
             buf = Regex.Replace(buf, "^[ \t]*\r\n", "", RegexOptions.Multiline);
             txt +="\r\n<"+ i +"page>\r\n"+ buf +"\r\n";
+#if TEXTSAVE
+            // tool\textsave.exe: one file a page, p<page>.txt, instead of the joined file.
+            SetFile.sSave(savef + @"\p"+String.Format("{0:00000}",i) +".txt",txt);
+            txt = "";
+#endif
             scr.PlaySound0(folder + @"\wav\b2.wav");
         }
         // Start 12 and last 345 give p00012_00345.txt.
+#if !TEXTSAVE
         filepath = savef +  @"\p"+String.Format("{0:00000}_{1:00000}",start,last) +".txt";
 		SetFile.sSave(filepath,txt);
+#endif
         scr.PlaySound2(folder + @"\wav\s02.wav");
 
 		// Switches to the settings file named by the inifile key to record the last page.
