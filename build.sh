@@ -13,6 +13,8 @@ cp 001_part/wav/*.wav out/wav/
 cp 001_part/wav/b2.wav 001_part/wav/s02.wav out/tool/wav/
 [ -f out/netnovel_setings.ini ] || cp 001_part/netnovel_setings.ini out/
 dotnet build build/netnovel.slnx -nologo -v q
+cp out/netnovel_reading1.exe out/netnovel_reading2.exe
+cp out/netnovel_reading1.exe.config out/netnovel_reading2.exe.config
 if [ "$1" = test ]; then
 	dotnet build tests/tests.csproj -nologo -v q
 	./start.sh --test

@@ -27,7 +27,7 @@ public class NetworkTests
     [Fact]
     public void KeywordPageIsFetchedOnceADayAndListed()
     {
-        using (Suite s = new Suite())
+        Suite.Run(s =>
         {
             Form f = s.Main("0", true);
             Suite.Until(() => Suite.Items(f, "lb2").Length > 1);
@@ -35,13 +35,13 @@ public class NetworkTests
             Assert.True(File.Exists(Path.Combine(s.Dir, "keyword.html")));
             Assert.Equal(DateTime.Now.ToString("yyyy/MM/dd"), s.IniKey("netnovel_setings.ini", "startup", "date"));
             f.Dispose();
-        }
+        });
     }
 
     [Fact]
     public void KeywordSearchListsPagesAndRegisters()
     {
-        using (Suite s = new Suite())
+        Suite.Run(s =>
         {
             Form f = s.Main();
             FantasyKeyword(s);
@@ -61,13 +61,13 @@ public class NetworkTests
             s.Wait();
             Assert.Contains("魔王の休日(連載 4page) 佐藤花子", Suite.Items(f));
             f.Dispose();
-        }
+        });
     }
 
     [Fact]
     public void SearchByTypedWordsLeavesOutTheExcludedWord()
     {
-        using (Suite s = new Suite())
+        Suite.Run(s =>
         {
             Form f = s.Main();
             s.On("AllSearch", d =>
@@ -86,13 +86,13 @@ public class NetworkTests
             s.Wait();
             AssertRegistered(s, "転生したら猫だった", "山田太郎", "n0001", "連載", "3");
             f.Dispose();
-        }
+        });
     }
 
     [Fact]
     public void PageSearchLoadsTheTypedPageAndIgnoresText()
     {
-        using (Suite s = new Suite())
+        Suite.Run(s =>
         {
             Form f = s.Main();
             FantasyKeyword(s);
@@ -113,13 +113,13 @@ public class NetworkTests
             Suite.Key(f, "lb2Event", Keys.P | Keys.Control);
             s.Wait();
             f.Dispose();
-        }
+        });
     }
 
     [Fact]
     public void PageCountUpdatesWriterAndAllpageAndCountsAShortStoryAsOne()
     {
-        using (Suite s = new Suite())
+        Suite.Run(s =>
         {
             s.Work("data", "転生したら猫だった", "n0001", "9");
             s.Work("data", "雨の日の手紙", "n0003", "9");
@@ -135,13 +135,13 @@ public class NetworkTests
             Assert.Contains("転生したら猫だった(連載 3page) 山田太郎", Suite.Items(f));
             Assert.Contains("雨の日の手紙(連載 1page) 佐藤花子", Suite.Items(f));
             f.Dispose();
-        }
+        });
     }
 
     [Fact]
     public void RelatedWorksAreListedAndRegistered()
     {
-        using (Suite s = new Suite())
+        Suite.Run(s =>
         {
             s.Work("data", "転生したら猫だった", "n0001");
             Form f = s.Main();
@@ -155,19 +155,19 @@ public class NetworkTests
             s.Wait();
             AssertRegistered(s, "魔王の休日", "", "n0004", "連載", "4");
             f.Dispose();
-        }
+        });
     }
 
     [Fact]
     public void AuthorWorksListPagesAndRegisters()
     {
-        using (Suite s = new Suite())
+        Suite.Run(s =>
         {
             s.Work("data", "雨の日の手紙", "n0003");
             Form f = s.Main();
             AuthorLists(s, f, "write_Click");
             f.Dispose();
-        }
+        });
     }
 
     static void AuthorLists(Suite s, Form f, string menu)
@@ -190,7 +190,7 @@ public class NetworkTests
     [Fact]
     public void AuthorBookmarksListPagesAndRegister()
     {
-        using (Suite s = new Suite())
+        Suite.Run(s =>
         {
             s.Work("data", "転生したら猫だった", "n0001");
             Form f = s.Main();
@@ -208,13 +208,13 @@ public class NetworkTests
             s.Wait();
             AssertRegistered(s, "猫と魔法使い", "鈴木一郎", "n0005", "連載", "2");
             f.Dispose();
-        }
+        });
     }
 
     [Fact]
     public void StorageMenuCountsPagesAndListsAuthorWorks()
     {
-        using (Suite s = new Suite())
+        Suite.Run(s =>
         {
             s.Work("storage/all", "雨の日の手紙", "n0003", "9");
             Form f = s.Storage("all");
@@ -223,7 +223,7 @@ public class NetworkTests
             Assert.Equal(new[] { "雨の日の手紙(1page) 佐藤花子" }, Suite.Items(f));
             AuthorLists(s, f, "write_Click");
             f.Dispose();
-        }
+        });
     }
 }
 

@@ -7,7 +7,7 @@ public class StartTests
     [Fact]
     public void MainFormListsTheTitlesAndResetsTheStartupKeys()
     {
-        using (Suite s = new Suite())
+        Suite.Run(s =>
         {
             s.Work("data", "転生したら猫だった", "n0001", "3", "山田太郎");
             s.Work("data", "星の海を渡る", "n0002", "2", "山田太郎");
@@ -18,13 +18,13 @@ public class StartTests
             Assert.Equal("0", s.IniKey("netnovel_setings.ini", "startup", "index"));
             Assert.Equal("0", s.IniKey("netnovel_setings.ini", "startup", "switch"));
             f.Dispose();
-        }
+        });
     }
 
     [Fact]
     public void TabMovesThroughTheFourPages()
     {
-        using (Suite s = new Suite())
+        Suite.Run(s =>
         {
             s.Work("data", "星の海を渡る", "n0002");
             Form f = s.Main();
@@ -37,18 +37,18 @@ public class StartTests
             Assert.True(((Control)Suite.Get(f, "bt1")).Visible);
             Assert.False(((Control)Suite.Get(f, "lb1")).Visible);
             f.Dispose();
-        }
+        });
     }
 
     [Fact]
     public void StorageListsTheWorksOfItsFolder()
     {
-        using (Suite s = new Suite())
+        Suite.Run(s =>
         {
             s.Work("storage/all", "雨の日の手紙", "n0003", "1", "佐藤花子");
             Form f = s.Storage("all");
             Assert.Equal(new[] { "雨の日の手紙(1page) 佐藤花子" }, Suite.Items(f));
             f.Dispose();
-        }
+        });
     }
 }

@@ -117,6 +117,24 @@ public class Suite : IDisposable
         stepTimer.Start();
     }
 
+    // Answers a message box (button "Yes"/"No") or the folder dialog ("OK" with the chosen path)
+    // as a user would.
+    public static void Answer(Form f, string button, string path = null)
+    {
+        foreach (Control c in f.Controls)
+            if (c.Text == button) ((Button)c).PerformClick();
+        if (path != null)
+            ((FolderBrowserDialog)f.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f)).SelectedPath = path;
+    }
+
+    // What the reader stand-in printed, once it has run.
+    public string Reader()
+    {
+        string log = Path.Combine(Dir, "reading.log");
+        Until(() => File.Exists(log));
+        return File.ReadAllText(log).Trim();
+    }
+
     public void Wait()
     {
         Until(() => steps.Count == 0, 40000);
@@ -130,7 +148,7 @@ public class Suite : IDisposable
     {
         Directory.CreateDirectory(to);
         foreach (string f in Directory.GetFiles(from))
-            if (!works && !f.EndsWith(".ini") && !f.EndsWith(".html")) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+            if (!works && !f.EndsWith(".ini") && !f.EndsWith(".html") && !f.EndsWith(".log")) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
         foreach (string d in Directory.GetDirectories(from))
         {
             string name = Path.GetFileName(d);
@@ -138,9 +156,35 @@ public class Suite : IDisposable
         }
     }
 
+    // Folders are removed when the tests end, since a program's sound may still be playing.
+    static System.Collections.Generic.List<string> done = new System.Collections.Generic.List<string>();
+
     public void Dispose()
     {
-        try { Directory.Delete(Dir, true); } catch { }
+        if (done.Count == 0)
+            AppDomain.CurrentDomain.ProcessExit += delegate { foreach (string d in done) try { Directory.Delete(d, true); } catch { } };
+        done.Add(Dir);
+    }
+
+    // Runs a test on a thread of its own, since the programs end their thread (Application.ExitThread).
+    public static void Run(Action<Suite> body)
+    {
+        Exception err = null;
+        Thread t = new Thread(() =>
+        {
+            try
+            {
+                using (Suite s = new Suite()) body(s);
+            }
+            catch (Exception e)
+            {
+                err = e;
+            }
+        });
+        t.SetApartmentState(ApartmentState.STA);
+        t.Start();
+        t.Join();
+        if (err != null) throw new Exception("test failed", err);
     }
 
     public static Assembly Exe(string name)

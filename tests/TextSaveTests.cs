@@ -30,32 +30,32 @@ public class TextSaveTests
     [Fact]
     public void FirstRowSavesOneFileAPage()
     {
-        using (Suite s = new Suite())
+        Suite.Run(s =>
         {
             Save(s, 0, "1", "2");
             Assert.Equal(Page1 + Environment.NewLine, s.Read("data/転生したら猫だった/p00001.txt"));
             Assert.Equal(Page2 + Environment.NewLine, s.Read("data/転生したら猫だった/p00002.txt"));
-        }
+        });
     }
 
     [Fact]
     public void SecondRowSavesOneJoinedFile()
     {
-        using (Suite s = new Suite())
+        Suite.Run(s =>
         {
             Save(s, 1, "1", "2");
             Assert.Equal(Page1 + Page2 + Environment.NewLine, s.Read("data/転生したら猫だった/p00001_00002.txt"));
-        }
+        });
     }
 
     [Fact]
     public void StartPastLastFetchesNothingButSavesAndRecordsLast()
     {
-        using (Suite s = new Suite())
+        Suite.Run(s =>
         {
             Save(s, 1, "3", "2");
             Suite.Until(() => File.Exists(Path.Combine(s.Dir, "data/転生したら猫だった/p00003_00002.txt")));
             Assert.Equal(Environment.NewLine, s.Read("data/転生したら猫だった/p00003_00002.txt"));
-        }
+        });
     }
 }

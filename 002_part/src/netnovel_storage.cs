@@ -464,9 +464,7 @@ class MyForm : Form {
             MessageBoxIcon.Warning,
             MessageBoxDefaultButton.Button2);
         if (result == DialogResult.Yes) {
-            // This empties the data folder under the program folder, not the storage folder that
-            // the list is built from.
-            DirectoryInfo directoryInfo = new DirectoryInfo(current + "\\data");
+            DirectoryInfo directoryInfo = new DirectoryInfo(this.storagePath);
             foreach (FileInfo fileInfo in directoryInfo.EnumerateFiles()) {
                 fileInfo.Delete();
             }
