@@ -60,6 +60,7 @@ public class NetworkTests
             Suite.Key(f, "lb2Event", Keys.Return);
             s.Wait();
             Assert.Contains("魔王の休日(連載 4page) 佐藤花子", Suite.Items(f));
+            Assert.True(f.Enabled);
             f.Dispose();
         });
     }

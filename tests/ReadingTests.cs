@@ -51,7 +51,7 @@ public class ReadingTests
             });
             Suite.Key(f, "lb1Event", Keys.P | Keys.Control);
             s.Wait();
-            Assert.True(f.Visible);
+            Assert.True(f.Visible && f.Enabled);
             s.On("PageRead", d =>
             {
                 ((TextBox)Suite.Get(d, "tb")).Text = "2";

@@ -871,6 +871,15 @@ class MyForm : Form
     }
     
     /// <summary>
+    /// Every dialog returns through Show. Under Mono a dialog that is disposed rather than closed
+    /// leaves the form it disabled disabled, so Show enables it again.
+    /// </summary>
+    public new void Show(){
+        Enabled = true;
+        base.Show();
+    }
+    
+    /// <summary>
     /// Called when a sub-dialog returns. t 1 reloads the title list in case the dialog changed it.
     /// </summary>
     public void SearchBack(int t = 0){

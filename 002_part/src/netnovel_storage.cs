@@ -83,6 +83,13 @@ class MyForm : Form {
         Application.ExitThread();
     }
 
+    // Every dialog returns through Show. Under Mono a dialog that is disposed rather than closed
+    // leaves the form it disabled disabled, so Show enables it again.
+    public new void Show() {
+        this.Enabled = true;
+        base.Show();
+    }
+
     public void SearchBack(int t) {
         if (t == 1) {
             this.add1();
