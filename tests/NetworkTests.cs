@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -48,7 +49,7 @@ public class NetworkTests
             Suite.Call(f, "_add2");
             s.On("KeywordSearch", d =>
             {
-                Assert.Equal(new[] { "転生したら猫だった(山田太郎) 連載 全3部分 ファンタジー 猫", "魔王の休日(佐藤花子) 連載 全4部分 ファンタジー 魔王" }, Suite.Items(d).Take2());
+                Assert.Equal(new[] { "転生したら猫だった(山田太郎) 連載 全3部分 ファンタジー 猫", "魔王の休日(佐藤花子) 連載 全4部分 ファンタジー 魔王" }, Suite.Items(d).Take(2));
                 Suite.Select(d, 1);
                 Suite.Key(d, "lb1Event", Keys.Space);
                 AssertRegistered(s, "魔王の休日", "佐藤花子", "n0004", "連載", "4");
@@ -173,19 +174,26 @@ public class NetworkTests
 
     static void AuthorLists(Suite s, Form f, string menu)
     {
-        s.On("Writer", d =>
+        PagedList(s, f, menu, "Writer", new[] { "雨の日の手紙(短編) 恋愛", "魔王の休日(連載 全4部分) ファンタジー 魔王", "1page," + Suite.Site + "writer/u102/?p=1", "2page," + Suite.Site + "writer/u102/?p=2" }, "月夜の散歩");
+        AssertRegistered(s, "月夜の散歩", "佐藤花子", "n0006", "完結", "1");
+    }
+
+    // Opens the list from the menu, checks its rows, loads its second page, registers that page's
+    // first work and goes back.
+    static void PagedList(Suite s, Form f, string menu, string dialog, string[] rows, string next)
+    {
+        s.On(dialog, d =>
         {
-            Assert.Equal(new[] { "雨の日の手紙(短編) 恋愛", "魔王の休日(連載 全4部分) ファンタジー 魔王", "1page," + Suite.Site + "writer/u102/?p=1", "2page," + Suite.Site + "writer/u102/?p=2" }, Suite.Items(d));
+            Assert.Equal(rows, Suite.Items(d));
             Suite.Select(d, 3);
             Suite.Key(d, "lb1Event", Keys.Return);
-            Suite.Until(() => Suite.Items(d)[0].StartsWith("月夜の散歩"));
+            Suite.Until(() => Suite.Items(d)[0].StartsWith(next));
             Suite.Select(d, 0);
             Suite.Key(d, "lb1Event", Keys.Space);
             Suite.Key(d, "lb1Event", Keys.Escape);
         });
         Suite.Call(f, menu, null, EventArgs.Empty);
         s.Wait();
-        AssertRegistered(s, "月夜の散歩", "佐藤花子", "n0006", "完結", "1");
     }
 
     [Fact]
@@ -195,18 +203,7 @@ public class NetworkTests
         {
             s.Work("data", "転生したら猫だった", "n0001");
             Form f = s.Main();
-            s.On("Bookmark", d =>
-            {
-                Assert.Equal(new[] { "雨の日の手紙(佐藤花子) 短編 恋愛", "魔王の休日(佐藤花子) 連載 全4部分 ファンタジー 魔王", "1page," + Suite.Site + "bookmark/u101/?p=1", "2page," + Suite.Site + "bookmark/u101/?p=2" }, Suite.Items(d));
-                Suite.Select(d, 3);
-                Suite.Key(d, "lb1Event", Keys.Return);
-                Suite.Until(() => Suite.Items(d)[0].StartsWith("猫と魔法使い"));
-                Suite.Select(d, 0);
-                Suite.Key(d, "lb1Event", Keys.Space);
-                Suite.Key(d, "lb1Event", Keys.Escape);
-            });
-            Suite.Call(f, "book_Click", null, EventArgs.Empty);
-            s.Wait();
+            PagedList(s, f, "book_Click", "Bookmark", new[] { "雨の日の手紙(佐藤花子) 短編 恋愛", "魔王の休日(佐藤花子) 連載 全4部分 ファンタジー 魔王", "1page," + Suite.Site + "bookmark/u101/?p=1", "2page," + Suite.Site + "bookmark/u101/?p=2" }, "猫と魔法使い");
             AssertRegistered(s, "猫と魔法使い", "鈴木一郎", "n0005", "連載", "2");
             f.Dispose();
         });
@@ -228,10 +225,3 @@ public class NetworkTests
     }
 }
 
-static class Extensions
-{
-    public static string[] Take2(this string[] a)
-    {
-        return new[] { a[0], a[1] };
-    }
-}

@@ -128,6 +128,18 @@ public class ReadingTests
         });
     }
 
+    // Ctrl+S (menu copy_Click): the folder dialog chooses "moved", the confirmation is answered Yes.
+    static string MoveTo(Suite s, Form f)
+    {
+        string target = Path.Combine(s.Dir, "moved");
+        Directory.CreateDirectory(target);
+        s.On("DialogForm", d => Suite.Answer(d, "OK", target));
+        s.On("MessageBoxForm", d => Suite.Answer(d, "Yes"));
+        Suite.Call(f, "copy_Click", null, EventArgs.Empty);
+        s.Wait();
+        return target;
+    }
+
     [Fact]
     public void MoveToAnotherFolderCopiesThenRemoves()
     {
@@ -135,12 +147,7 @@ public class ReadingTests
         {
             Form f = MainWith(s);
             File.WriteAllText(Path.Combine(s.Dir, "data", Cat, "p00001.txt"), "x");
-            string target = Path.Combine(s.Dir, "moved");
-            Directory.CreateDirectory(target);
-            s.On("DialogForm", d => Suite.Answer(d, "OK", target));
-            s.On("MessageBoxForm", d => Suite.Answer(d, "Yes"));
-            Suite.Call(f, "copy_Click", null, EventArgs.Empty);
-            s.Wait();
+            string target = MoveTo(s, f);
             Assert.True(File.Exists(Path.Combine(target, Cat, "p00001.txt")));
             Assert.False(File.Exists(Path.Combine(s.Dir, "data", Cat + ".ini")));
             Assert.False(Directory.Exists(Path.Combine(s.Dir, "data", Cat)));
@@ -229,12 +236,7 @@ public class ReadingTests
             s.Work("data", "雨の日の手紙", "n0003");
             Form st = s.Storage("all");
             Suite.Select(st, Array.IndexOf(Suite.Items(st), Cat + "(3page) "));
-            string target = Path.Combine(s.Dir, "moved");
-            Directory.CreateDirectory(target);
-            s.On("DialogForm", d => Suite.Answer(d, "OK", target));
-            s.On("MessageBoxForm", d => Suite.Answer(d, "Yes"));
-            Suite.Call(st, "copy_Click", null, EventArgs.Empty);
-            s.Wait();
+            string target = MoveTo(s, st);
             Assert.True(Directory.Exists(Path.Combine(target, Cat)));
             Assert.Equal(new[] { "星の海を渡る(3page) " }, Suite.Items(st));
             s.On("MessageBoxForm", d => Suite.Answer(d, "Yes"));

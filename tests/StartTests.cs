@@ -11,7 +11,8 @@ public class StartTests
         {
             s.Work("data", "転生したら猫だった", "n0001", "3", "山田太郎");
             s.Work("data", "星の海を渡る", "n0002", "2", "山田太郎");
-            s.Ini("netnovel_setings.ini", s.Read("netnovel_setings.ini").Replace("index=0", "index=1").Replace("switch=0", "switch=2").Replace("\r\n", "\n"));
+            s.Setting("index=0", "index=1");
+            s.Setting("switch=0", "switch=2");
             Form f = s.Main("1");
             Assert.Equal(new[] { "転生したら猫だった(連載 3page) 山田太郎", "星の海を渡る(連載 2page) 山田太郎" }, Suite.Items(f));
             Assert.Equal(1, ((ListBox)Suite.Get(f, "lb1")).SelectedIndex);

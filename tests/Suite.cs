@@ -48,8 +48,7 @@ public class Suite : IDisposable
         if (!fetch)
         {
             File.WriteAllText(Path.Combine(Dir, "keyword.html"), "<div class=\"keywords\"><ul><li><a href=\"" + Site + "search?word=%E7%8C%AB&keyword=1\">猫</a></li></ul></div>");
-            string ini = Read("netnovel_setings.ini").Replace("date=\r\n", "date=" + DateTime.Now.ToString("yyyy/MM/dd") + "\r\n");
-            File.WriteAllText(Path.Combine(Dir, "netnovel_setings.ini"), ini, Sjis);
+            Setting("date=\r\n", "date=" + DateTime.Now.ToString("yyyy/MM/dd") + "\r\n");
         }
         Form f = (Form)Create("netnovel_main.exe", "MyForm");
         f.Show();
@@ -59,8 +58,7 @@ public class Suite : IDisposable
     public Form Storage(string fol, string sw = "0")
     {
         Set(Exe("netnovel_storage.exe").GetType("Program"), "sw", sw);
-        string ini = Read("netnovel_setings.ini").Replace("storage=all", "storage=" + fol);
-        File.WriteAllText(Path.Combine(Dir, "netnovel_setings.ini"), ini, Sjis);
+        Setting("storage=all", "storage=" + fol);
         Form f = (Form)Create("netnovel_storage.exe", "MyForm");
         f.Show();
         return f;
@@ -224,6 +222,12 @@ public class Suite : IDisposable
     public void Ini(string path, string text)
     {
         File.WriteAllText(Path.Combine(Dir, path), text.Replace("\n", "\r\n"), Sjis);
+    }
+
+    // Changes a line of the program folder's netnovel_setings.ini.
+    public void Setting(string from, string to)
+    {
+        File.WriteAllText(Path.Combine(Dir, "netnovel_setings.ini"), Read("netnovel_setings.ini").Replace(from, to), Sjis);
     }
 
     public string Read(string path)
