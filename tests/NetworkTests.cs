@@ -25,15 +25,18 @@ public class NetworkTests
         File.WriteAllText(Path.Combine(s.Dir, "keyword.html"), "<div class=\"keywords\"><ul><li><a href=\"" + Suite.Site + "search?word=%E3%83%95%E3%82%A1%E3%83%B3%E3%82%BF%E3%82%B8%E3%83%BC&keyword=1\">ファンタジー</a></li></ul></div>");
     }
 
+    // Started on a later day: the old keyword.html gives way to the new download.
     [Fact]
     public void KeywordPageIsFetchedOnceADayAndListed()
     {
         Suite.Run(s =>
         {
+            FantasyKeyword(s);
+            s.Setting("date=\r\n", "date=" + DateTime.Now.AddDays(-1).ToString("yyyy/MM/dd") + "\r\n");
             Form f = s.Main("0", true);
             Suite.Until(() => Suite.Items(f, "lb2").Length > 1);
             Assert.Equal(new[] { "SF", "ファンタジー", "宇宙", "恋愛", "猫", "魔法", "魔王" }, Suite.Items(f, "lb2"));
-            Assert.True(File.Exists(Path.Combine(s.Dir, "keyword.html")));
+            Assert.False(File.Exists(Path.Combine(s.Dir, "tool", "tmp.html")));
             Assert.Equal(DateTime.Now.ToString("yyyy/MM/dd"), s.IniKey("netnovel_setings.ini", "startup", "date"));
             f.Dispose();
         });

@@ -293,6 +293,7 @@ class MyForm : Form
             
             ini["startup", "date"] = today;
             
+            SetFile.delete( current + "\\keyword.html");
             SetFile.fMove( current + "\\tool\\tmp.html", current + "\\keyword.html");
         }
         string fileName = current + "\\keyword.html";
