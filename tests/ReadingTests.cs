@@ -267,7 +267,7 @@ public class ReadingTests
             s.Wait();
             Assert.Equal(new[] { "小説", novel, "3" }, Array.ConvertAll(new[] { "title", "path", "allpage" }, k => s.IniKey("text/小説.ini", "source", k)));
             Assert.Equal(new[] { "小説(3)" }, Suite.Items(f, "lb3"));
-            Assert.True(((Control)Suite.Get(f, "lb3")).Visible);
+            Assert.True(((Control)Suite.Get(f, "lb3")).Focused);
         });
     }
 

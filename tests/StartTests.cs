@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -37,6 +38,29 @@ public class StartTests
             Suite.Key(f, "lb3Event", Keys.Tab);
             Assert.True(((Control)Suite.Get(f, "bt1")).Visible);
             Assert.False(((Control)Suite.Get(f, "lb1")).Visible);
+            Suite.Key(f, "bt1Event", Keys.Tab);
+            Assert.Single(f.Controls.OfType<MenuStrip>());
+            f.Dispose();
+        });
+    }
+
+    // The text list hands its row to the reader in [startup] index; the next start, with "3" as
+    // after the reader or with no argument, takes it as the text row only.
+    [Fact]
+    public void MainStartsAfterAReadFromATextRowPastTheLastTitle()
+    {
+        Suite.Run(s =>
+        {
+            s.Work("data", "星の海を渡る", "n0002");
+            foreach (string t in new[] { "一", "二", "三" }) s.Ini("text/" + t + ".ini", "[source]\ntitle=" + t + "\npath=/novels/" + t + "\nallpage=1\npage=1\ncursor=0\n");
+            Form f = s.Main("3");
+            foreach (string sw in new[] { "3", "0" })
+            {
+                Suite.Select(f, 2, "lb3");
+                Suite.Key(f, "lb3Event", Keys.Return);
+                f = s.Main(sw);
+            }
+            Assert.Equal(0, ((ListBox)Suite.Get(f, "lb1")).SelectedIndex);
             f.Dispose();
         });
     }

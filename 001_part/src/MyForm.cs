@@ -52,8 +52,6 @@ class MyForm : Form
             li3 = Int32.Parse(ini["startup", "index"]);
         }
         
-        li1 = Int32.Parse(ini["startup", "index"]);
-        
         ll1 = new Label();
         ll1.AutoSize = true;
         ll1.Location = new Point(80, 20);
@@ -1127,12 +1125,14 @@ class MyForm : Form
         
         add3();
         back3();
+        lb3.Focus();
     }
     
     //-------------------------
     //メニュー
     //
     private void SetMenu1(){
+        Controls.Remove( menuStrip1 );
         menuStrip1 = new MenuStrip();
         SuspendLayout();
         menuStrip1.SuspendLayout();
@@ -1616,6 +1616,7 @@ class MyForm : Form
     
     
     private void SetMenu2(){
+        Controls.Remove( menuStrip1 );
         menuStrip1 = new MenuStrip();
         SuspendLayout();
         menuStrip1.SuspendLayout();
@@ -1686,6 +1687,7 @@ class MyForm : Form
     //メニュー-３
     //
     private void SetMenu3(){
+        Controls.Remove( menuStrip1 );
         menuStrip1 = new MenuStrip();
         SuspendLayout();
         menuStrip1.SuspendLayout();
@@ -1762,6 +1764,7 @@ class MyForm : Form
     //メニュー
     //
     private void SetMenu4(){
+        Controls.Remove( menuStrip1 );
         menuStrip1 = new MenuStrip();
         SuspendLayout();
         menuStrip1.SuspendLayout();
