@@ -69,16 +69,21 @@ public class ReadingTests
         Suite.Run(s =>
         {
             Form f = MainWith(s, "[history]\n1=A\n2=\n3=C\n4=D\n");
-            s.On("MarkRead", d =>
+            foreach (string[] rows in new[] { new[] { "A", "C", "D" }, new[] { "D", "A", "C" } })
             {
-                Assert.Equal(new[] { "A", "C", "D" }, Suite.Items(d));
-                Suite.Select(d, 2);
-                Suite.Key(d, "lb1Event", Keys.Return);
-            });
-            Suite.Key(f, "lb1Event", Keys.M | Keys.Control);
-            s.Wait();
-            Assert.Equal("netnovel_reading1.exe: " + Cat + " " + Suite.Site + "n0001/ mode 3 from history D", s.Reader());
-            Assert.Equal(new[] { "D", "A", "C", "D" }, Array.ConvertAll(new[] { "1", "2", "3", "4" }, k => s.IniKey("data/" + Cat + ".ini", "history", k)));
+                s.On("MarkRead", d =>
+                {
+                    Assert.Equal(rows, Suite.Items(d));
+                    Suite.Select(d, 2);
+                    Suite.Key(d, "lb1Event", Keys.Return);
+                });
+                Suite.Key(f, "lb1Event", Keys.M | Keys.Control);
+                s.Wait();
+                Assert.Equal("netnovel_reading1.exe: " + Cat + " " + Suite.Site + "n0001/ mode 3 from history " + rows[2], s.Reader());
+                File.Delete(Path.Combine(s.Dir, "reading.log"));
+                f = s.Main();
+            }
+            Assert.Equal(new[] { "C", "D", "A", "", "" }, Array.ConvertAll(new[] { "1", "2", "3", "4", "5" }, k => s.IniKey("data/" + Cat + ".ini", "history", k)));
         });
     }
 
@@ -120,6 +125,12 @@ public class ReadingTests
             Assert.False(File.Exists(Path.Combine(s.Dir, "data", Cat + ".ini")));
             Assert.False(Directory.Exists(Path.Combine(s.Dir, "data", Cat)));
             Assert.Equal(new[] { "星の海を渡る(連載 3page) " }, Suite.Items(f));
+            s.On("MessageBoxForm", d => Suite.Answer(d, "Yes"));
+            Suite.Key(f, "lb1Event", Keys.Delete);
+            s.Wait();
+            Assert.Empty(Suite.Items(f));
+            s.Work("data", "星の海を渡る", "n0002");
+            Suite.Call(f, "add1");
             s.On("MessageBoxForm", d => Suite.Answer(d, "Yes"));
             Suite.Key(f, "lb1Event", Keys.Delete | Keys.Control);
             s.Wait();
@@ -203,7 +214,7 @@ public class ReadingTests
     {
         Suite.Run(s =>
         {
-            s.Ini("storage/all/" + Cat + ".ini", "[source]\ntitle=" + Cat + "\nURL=" + Suite.Site + "n0001/\nallpage=3\npage=5\ncursor=12\n[history]\n1=A\n2=B\n");
+            s.Ini("storage/all/" + Cat + ".ini", "[source]\ntitle=" + Cat + "\nURL=" + Suite.Site + "n0001/\nallpage=3\npage=5\ncursor=12\n[history]\n1=A\n2=B\n3=C\n");
             Form st = s.Storage("all");
             s.On("PageRead", d => Suite.Call(d, "btn1event", null, EventArgs.Empty));
             Suite.Call(st, "pageread_Click", null, EventArgs.Empty);
@@ -215,6 +226,7 @@ public class ReadingTests
             Suite.Call(st, "histread_Click", null, EventArgs.Empty);
             s.Wait();
             Assert.Equal("netnovel_reading1.exe: " + Cat + " " + Suite.Site + "n0001/ mode 3 from history B", s.Reader());
+            Assert.Equal(new[] { "B", "A", "C", "" }, Array.ConvertAll(new[] { "1", "2", "3", "4" }, k => s.IniKey("storage/all/" + Cat + ".ini", "history", k)));
             File.Delete(Path.Combine(s.Dir, "reading.log"));
             st = s.Storage("all");
             Suite.Call(st, "fastread_Click", null, EventArgs.Empty);
@@ -243,7 +255,9 @@ public class ReadingTests
             Suite.Call(st, "del_Click", null, EventArgs.Empty);
             s.Wait();
             Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(s.Dir, "storage", "all")));
+            Assert.Empty(Suite.Items(st));
             s.Work("storage/all", Cat, "n0001");
+            Suite.Call(st, "add1");
             s.On("MessageBoxForm", d => Suite.Answer(d, "Yes"));
             Suite.Call(st, "alldel_Click", null, EventArgs.Empty);
             s.Wait();
@@ -273,7 +287,7 @@ public class ReadingTests
 
     static Form TextList(Suite s)
     {
-        s.Ini("text/小説.ini", "[source]\ntitle=小説\npath=/novels/小説\nallpage=3\npage=2\ncursor=7\n[history]\n1=H\n");
+        s.Ini("text/小説.ini", "[source]\ntitle=小説\npath=/novels/小説\nallpage=3\npage=2\ncursor=7\n[history]\n1=G\n2=H\n3=I\n");
         s.Ini("text/随筆.ini", "[source]\ntitle=随筆\npath=/novels/随筆\nallpage=1\npage=1\ncursor=0\n");
         Form f = s.Main("3");
         Suite.Select(f, Array.IndexOf(Suite.Items(f, "lb3"), "小説(3)"), "lb3");
@@ -296,10 +310,11 @@ public class ReadingTests
             s.Wait();
             Assert.Equal("netnovel_reading2.exe: 小説 /novels/小説 mode 2 from page 2", s.Reader());
             File.Delete(Path.Combine(s.Dir, "reading.log"));
-            s.On("MarkRead3", d => Suite.Key(d, "lb1Event", Keys.Return));
+            s.On("MarkRead3", d => { Suite.Select(d, 1); Suite.Key(d, "lb1Event", Keys.Return); });
             Suite.Key(TextList(s), "lb3Event", Keys.M | Keys.Control);
             s.Wait();
             Assert.Equal("netnovel_reading2.exe: 小説 /novels/小説 mode 3 from history H", s.Reader());
+            Assert.Equal(new[] { "H", "G", "I", "" }, Array.ConvertAll(new[] { "1", "2", "3", "4" }, k => s.IniKey("text/小説.ini", "history", k)));
         });
     }
 
@@ -309,10 +324,14 @@ public class ReadingTests
         Suite.Run(s =>
         {
             Form f = TextList(s);
-            s.On("MessageBoxForm", d => Suite.Answer(d, "Yes"));
-            Suite.Key(f, "lb3Event", Keys.Delete);
-            s.Wait();
-            Assert.Equal(new[] { "随筆(1)" }, Suite.Items(f, "lb3"));
+            foreach (string[] left in new[] { new[] { "随筆(1)" }, new string[0] })
+            {
+                s.On("MessageBoxForm", d => Suite.Answer(d, "Yes"));
+                Suite.Key(f, "lb3Event", Keys.Delete);
+                s.Wait();
+                Assert.Equal(left, Suite.Items(f, "lb3"));
+            }
+            s.Ini("text/随筆.ini", "[source]\ntitle=随筆\n");
             s.On("MessageBoxForm", d => Suite.Answer(d, "Yes"));
             Suite.Key(f, "lb3Event", Keys.Delete | Keys.Control);
             s.Wait();

@@ -103,21 +103,19 @@ class MarkRead : Form{
 			ini["startup","mark"]="1";
 			ini=new IniFile(file);
 			// Moves the chosen entry to the front. For [A,B,C] with B chosen: [A,"",C], then
-			// "B\r\nA\r\n\r\nC", so one blank line remains where B was.
+			// "B\r\nA\r\n\r\nC"; the blank line where B was is dropped by the second Split.
 			string[] items=buf.Split(new[] { "\r\n" }, StringSplitOptions.None);
 			string st=items[idx];
 			items[idx]="";
 			buf=String.Join("\r\n",items);
 			buf=st+"\r\n"+buf;
-			// TrimEnd drops only trailing line breaks. A blank line in the middle stays and is
-			// written back as an empty key, which add() skips next time.
 			buf=buf.TrimEnd();
-			items=buf.Split(new[] { "\r\n" }, StringSplitOptions.None);
+			items=buf.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
 			int cc=items.Length;
-			// At most ten keys are written. Keys beyond the new count keep their old values.
+			// All ten keys are written; keys beyond the new count are emptied.
 			if(cc>10){cc=10;}
-			for(int i=0;i<cc;i++){
-				ini["history",(i+1).ToString()]=items[i];
+			for(int i=0;i<10;i++){
+				ini["history",(i+1).ToString()]=i<cc?items[i]:"";
 			}			
 			Execute.kill("URLDownload.exe");
 			string nx=current+"\\netnovel_reading1.exe";

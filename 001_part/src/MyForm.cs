@@ -229,11 +229,11 @@ class MyForm : Form
     ///</summary>
     public void add1(){
         files1 = Directory.GetFiles(current + "\\data", "*.ini");
+        lb1.Items.Clear();
         if( files1.Length == 0 ){
             return;
         }
         
-        lb1.Items.Clear();
         lb1.BeginUpdate();
         IniFile ini;
         foreach( string f in files1 ){
@@ -322,16 +322,15 @@ class MyForm : Form
     }
     
     /// <summary>
-    /// Lists the text works as "title(allpage)". Like add1, an empty folder leaves the list as it
-    /// was.
+    /// Lists the text works as "title(allpage)". Like add1, an empty folder leaves the list empty.
     /// </summary>
     public void add3(){
         files3 = Directory.GetFiles(current + "\\text", "*.ini");
+        lb3.Items.Clear();
         if( files3.Length == 0 ){
             return;
         }
         
-        lb3.Items.Clear();
         lb3.ClearSelected();
         lb3.BeginUpdate();
         IniFile ini;
@@ -542,7 +541,7 @@ class MyForm : Form
         
         // When the last row is being moved, the remembered index steps back by one, so add1 can
         // still select a row that exists after the list shrinks.
-        if( li1 >= lb1.Items.Count-1 ){
+        if( li1 >= lb1.Items.Count-1 && li1 > 0 ){
             li1--;
         }
         string filename = Path.GetFileNameWithoutExtension( files1[num] );
@@ -635,7 +634,7 @@ class MyForm : Form
             
             // After deleting the last row, the selection index steps back one so add1 selects a
             // row that still exists.
-            if( li1 == lb1.Items.Count-1 ){
+            if( li1 == lb1.Items.Count-1 && li1 > 0 ){
                 li1--;
             }
             
@@ -1011,7 +1010,7 @@ class MyForm : Form
             
             li3 = num;
             
-            if( li3 == lb3.Items.Count-1 ){
+            if( li3 == lb3.Items.Count-1 && li3 > 0 ){
                 li3--;
             }
             

@@ -218,7 +218,7 @@ class MarkRead3 : System.Windows.Forms.Form {	//履歴一覧から読み上げ
             string work=tmp2[idx];
             // Moving the picked entry to the front: blank its old slot, rejoin, and prepend it.
             // With history A,B,C and C picked, the result is "C\r\nA\r\nB\r\n\r\n" before
-            // trimming.
+            // trimming; the second Split drops the blank slot wherever it stands.
             tmp2[idx]="";
             buf=string.Join("\r\n",tmp2);
             buf=work+"\r\n"+buf;
@@ -226,16 +226,15 @@ class MarkRead3 : System.Windows.Forms.Form {	//履歴一覧から読み上げ
             // "\r\n" appended in add(), so the next Split yields no trailing empty entry when the
             // blank was last.
             buf=buf.TrimEnd();
-            tmp2=buf.Split(tmp,System.StringSplitOptions.None);
+            tmp2=buf.Split(tmp,System.StringSplitOptions.RemoveEmptyEntries);
             int count=tmp2.Length;
             // At most ten history keys are written back, matching the ten slots that add() reads.
             if(count>10){
                 count=10;
             }
-            // Slots beyond count are not cleared, so any older value in a higher-numbered key
-            // stays in the file.
-            for(int i=0;i<count;i++){
-                ini["history",(i+1).ToString()]=tmp2[i];
+            // Slots beyond count are cleared, so no older value stays in a higher-numbered key.
+            for(int i=0;i<10;i++){
+                ini["history",(i+1).ToString()]=i<count?tmp2[i]:"";
             }
             Execute.kill("URLDownload.exe");
             string exe=current+"\\netnovel_reading2.exe";

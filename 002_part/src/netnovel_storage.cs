@@ -161,11 +161,11 @@ class MyForm : Form {
         // Each saved title is a .ini file in the storage folder. Its pages sit in a folder with
         // the same name but no extension. List row n always matches files1[n].
         this.files1 = Directory.GetFiles(this.storagePath, "*.ini");
+        this.lb1.Items.Clear();
         if (this.files1.Length == 0) {
-            // When the folder is empty, the old rows are left in place and nothing is selected.
+            // When the folder is empty, the list stays empty and nothing is selected.
             return;
         }
-        this.lb1.Items.Clear();
         this.lb1.BeginUpdate();
         IniFile ini2;
         foreach (string item in this.files1) {
@@ -343,7 +343,7 @@ class MyForm : Form {
         this.li1 = idx;
         // When the last row is removed, the remembered row moves up one. For example, with 5 rows
         // and row 4 moved, li1 becomes 3 and stays valid for add1.
-        if (li1 >= this.lb1.Items.Count - 1) {
+        if (li1 >= this.lb1.Items.Count - 1 && li1 > 0) {
             li1--;
         }
         string target = Path.GetFileNameWithoutExtension(files1[idx]);
@@ -439,7 +439,7 @@ class MyForm : Form {
             this.li1 = idx;
             // With 4 rows and row 3 deleted, li1 becomes 2, so the reselection in add1 stays in
             // range.
-            if (li1 == this.lb1.Items.Count - 1) {
+            if (li1 == this.lb1.Items.Count - 1 && li1 > 0) {
                 li1--;
             }
 
@@ -970,20 +970,21 @@ class MarkRead : Form {
             string[] array = this.buf.Split(sp, StringSplitOptions.None);
             // For example, if buf is "A\r\nB\r\nC\r\n" and row 1 is chosen, the array is A, B, C
             // and "". B is blanked, the rest are joined, and B goes in front. After trimming, the
-            // text is "B\r\nA\r\n\r\nC", which is written to keys 1 to 4 as B, A, "" and C.
+            // text is "B\r\nA\r\n\r\nC", which is written to keys 1 to 3 as B, A and C, and the
+            // keys after them are emptied.
             string tmp = array[idx];
             array[idx] = "";
             this.buf = string.Join("\r\n", array);
             this.buf = tmp + "\r\n" + this.buf;
             this.buf = this.buf.TrimEnd(new char[0]);
-            array = this.buf.Split(sp, StringSplitOptions.None);
+            array = this.buf.Split(sp, StringSplitOptions.RemoveEmptyEntries);
             int n = array.Length;
             // Only ten history keys exist, so at most ten entries are written back.
             if (n > 10) {
                 n = 10;
             }
-            for (int i = 0; i < n; i++) {
-                this.ini["history", (i + 1).ToString()] = array[i];
+            for (int i = 0; i < 10; i++) {
+                this.ini["history", (i + 1).ToString()] = i < n ? array[i] : "";
             }
 
             string url = current + "\\netnovel_reading1.exe";
