@@ -229,7 +229,9 @@ public class ReadingTests
             Assert.Equal(new[] { "B", "A", "C", "" }, Array.ConvertAll(new[] { "1", "2", "3", "4" }, k => s.IniKey("storage/all/" + Cat + ".ini", "history", k)));
             File.Delete(Path.Combine(s.Dir, "reading.log"));
             st = s.Storage("all");
-            Suite.Call(st, "fastread_Click", null, EventArgs.Empty);
+            // Ctrl+Enter as the list passes it on: its PreviewKeyDown, then the form's menu shortcuts.
+            Suite.Key(st, "lb1Event", Keys.Return | Keys.Control);
+            Suite.Call(st, "ProcessCmdKey", Message.Create(((Control)Suite.Get(st, "lb1")).Handle, 0x100, IntPtr.Zero, IntPtr.Zero), Keys.Return | Keys.Control);
             Assert.Equal("netnovel_reading1.exe: " + Cat + " " + Suite.Site + "n0001/ mode 2 from page 1", s.Reader());
             File.Delete(Path.Combine(s.Dir, "reading.log"));
             st = s.Storage("all");

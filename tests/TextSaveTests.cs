@@ -6,10 +6,10 @@ using Xunit;
 // Issue 5: the TextSave dialog starts tool\textsave.exe (one file a page) or tool\textsave2.exe (joined).
 public class TextSaveTests
 {
-    static void Save(Suite s, int row, string start, string last)
+    static void Save(Suite s, int row, string start, string last, string folder = "data")
     {
-        s.Work("data", "転生したら猫だった", "n0001");
-        Form f = s.Main();
+        s.Work(folder, "転生したら猫だった", "n0001");
+        Form f = folder == "data" ? s.Main() : s.Storage("all");
         s.On("TextSave", d =>
         {
             Assert.Equal("2", ((TextBox)Suite.Get(d, "tb3")).Text);
@@ -20,7 +20,7 @@ public class TextSaveTests
         });
         Suite.Call(f, "text_Click", null, EventArgs.Empty);
         s.Wait();
-        Suite.Until(() => s.IniKey("data/転生したら猫だった.ini", "source", "page") == last);
+        Suite.Until(() => s.IniKey(folder + "/転生したら猫だった.ini", "source", "page") == last);
         f.Dispose();
     }
 
@@ -45,6 +45,18 @@ public class TextSaveTests
         {
             Save(s, 1, "1", "2");
             Assert.Equal(Page1 + Page2 + Environment.NewLine, s.Read("data/転生したら猫だった/p00001_00002.txt"));
+        });
+    }
+
+    // From netnovel_storage.exe: both rows save into the work's own folder in storage\<fol>.
+    [Fact]
+    public void StorageSavesIntoTheWorksOwnFolder()
+    {
+        Suite.Run(s =>
+        {
+            foreach (int row in new[] { 0, 1 }) Save(s, row, "1", "2", "storage/all");
+            Assert.Equal(Page2 + Environment.NewLine, s.Read("storage/all/転生したら猫だった/p00002.txt"));
+            Assert.Equal(Page1 + Page2 + Environment.NewLine, s.Read("storage/all/転生したら猫だった/p00001_00002.txt"));
         });
     }
 

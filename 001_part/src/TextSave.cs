@@ -146,7 +146,7 @@ class TextSave : System.Windows.Forms.Form {	//テキスト保存
         ini["textsave","mainIni"]=current+"\\netnovel_setings.ini";
         ini["textsave","inifile"]=file;
         ini["textsave","URL"]=tb2.Text;
-        ini["textsave","folder"]=current+"\\data\\"+tb1.Text;
+        ini["textsave","folder"]=System.IO.Path.GetDirectoryName(file)+"\\"+tb1.Text;
         ini["textsave","start"]=tb3.Text;
         ini["textsave","last"]=tb4.Text;
         int idx=lb.SelectedIndex;

@@ -186,7 +186,7 @@ class MyForm : Form {
             return;
         }
 
-        if (e.KeyCode == Keys.Return) {
+        if (e.KeyCode == Keys.Return && !e.Control) {
             this.read1();
         }
     }
