@@ -170,11 +170,21 @@ public class ReadingTests
     {
         Suite.Run(s =>
         {
-            Form f = MainWith(s);
-            Suite.Call(f, "kagyo1_Click", null, EventArgs.Empty);
-            Assert.True(File.Exists(Path.Combine(s.Dir, "storage", "kagyou", Cat + ".ini")));
-            Assert.True(Directory.Exists(Path.Combine(s.Dir, "storage", "kagyou", Cat)));
-            Assert.False(File.Exists(Path.Combine(s.Dir, "data", Cat + ".ini")));
+            s.Work("data", Cat, "n0001", "9");
+            s.Work("data", "星の海を渡る", "n0002", "9");
+            Form f = s.Main();
+            // Ctrl+C on the last row leaves li1 there; filing that work shortens the list.
+            string last = Suite.Items(f)[1];
+            last = last.Substring(0, last.IndexOf('('));
+            Suite.Select(f, 1);
+            Suite.Key(f, "lb1Event", Keys.C | Keys.Control);
+            Suite.Until(() => s.IniKey("data/" + last + ".ini", "source", "allpage") != "9");
+            Suite.Call(f, "agyo1_Click", null, EventArgs.Empty);
+            Assert.True(File.Exists(Path.Combine(s.Dir, "storage", "agyou", last + ".ini")));
+            Assert.True(Directory.Exists(Path.Combine(s.Dir, "storage", "agyou", last)));
+            Assert.False(File.Exists(Path.Combine(s.Dir, "data", last + ".ini")));
+            Assert.Single(Suite.Items(f));
+            Assert.Equal(0, ((ListBox)Suite.Get(f, "lb1")).SelectedIndex);
         });
     }
 

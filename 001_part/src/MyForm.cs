@@ -590,6 +590,10 @@ class MyForm : Form
     /// </summary>
     private void FolderMove(){
         int num     = lb1.SelectedIndex;
+        li1         = num;
+        if( li1 >= lb1.Items.Count-1 && li1 > 0 ){
+            li1--;
+        }
         string str1 = files1[num];
         string str2 = current + "\\storage\\" + fol + "\\" + Path.GetFileName( files1[num]);
         
