@@ -90,6 +90,7 @@ public class NetworkTests
             Suite.Key(f, "lb2Event", Keys.Space);
             s.Wait();
             AssertRegistered(s, "転生したら猫だった", "山田太郎", "n0001", "連載", "3");
+            Cancel(s, f, "AllSearch", Keys.Space);
             f.Dispose();
         });
     }
@@ -117,6 +118,51 @@ public class NetworkTests
             });
             Suite.Key(f, "lb2Event", Keys.P | Keys.Control);
             s.Wait();
+            Cancel(s, f, "PageSearch", Keys.P | Keys.Control);
+            f.Dispose();
+        });
+    }
+
+    // Cancelling while the download runs stops the polling.
+    static void Cancel(Suite s, Form f, string dialog, Keys key)
+    {
+        s.On(dialog, d =>
+        {
+            ((TextBox)Suite.Get(d, "tb")).Text = "2";
+            Suite.Call(d, "btn1", null, EventArgs.Empty);
+            Suite.Call(d, "btn3", null, EventArgs.Empty);
+            Assert.False(((System.Timers.Timer)Suite.Get(d, "timer")).Enabled);
+        });
+        Suite.Key(f, "lb2Event", key);
+        s.Wait();
+    }
+
+    // Pages as the downloader leaves them: with nothing to list each result list opens empty, and
+    // a title holding a backslash is registered inside data.
+    [Fact]
+    public void ResultListsOpenEmptyAndRegisterInsideData()
+    {
+        Suite.Run(s =>
+        {
+            Form f = s.Main();
+            string tmp = Path.Combine(s.Dir, "tool", "tmp.html");
+            foreach (string[] list in new[] { new[] { "_KanrenList", "Kanren" }, new[] { "_writer2", "Writer" }, new[] { "_bookmark2", "Bookmark" }, new[] { "AllSearchKekka", "KeywordSearch" } })
+            {
+                File.WriteAllText(tmp, "<html></html>");
+                s.On(list[1], d =>
+                {
+                    Assert.Empty(Suite.Items(d));
+                    Suite.Key(d, "lb1Event", Keys.Space);
+                    Suite.Key(d, "lb1Event", Keys.Escape);
+                });
+                Suite.Call(f, list[0]);
+                s.Wait();
+            }
+            File.WriteAllText(tmp, "<li class=\"kanren_item\"><a href=\"" + Suite.Site + "n0001/\">猫\\犬</a><span>連載 全3部分</span><span>山田太郎</span></li>");
+            s.On("Kanren", d => { Suite.Key(d, "lb1Event", Keys.Space); Suite.Key(d, "lb1Event", Keys.Escape); });
+            Suite.Call(f, "_KanrenList");
+            s.Wait();
+            Assert.True(File.Exists(Path.Combine(s.Dir, "data", "猫犬.ini")));
             f.Dispose();
         });
     }
@@ -181,14 +227,15 @@ public class NetworkTests
         AssertRegistered(s, "月夜の散歩", "佐藤花子", "n0006", "完結", "1");
     }
 
-    // Opens the list from the menu, checks its rows, loads its second page, registers that page's
-    // first work and goes back.
+    // Opens the list from the menu, checks its rows, loads its second page (Space on the page row
+    // registers nothing), registers that page's first work and goes back.
     static void PagedList(Suite s, Form f, string menu, string dialog, string[] rows, string next)
     {
         s.On(dialog, d =>
         {
             Assert.Equal(rows, Suite.Items(d));
             Suite.Select(d, 3);
+            Suite.Key(d, "lb1Event", Keys.Space);
             Suite.Key(d, "lb1Event", Keys.Return);
             Suite.Until(() => Suite.Items(d)[0].StartsWith(next));
             Suite.Select(d, 0);

@@ -103,7 +103,9 @@ class PageSearch : Form
 
     void back()
     {
-        // Stops any running download before returning, so its page cannot trigger results later.
+        // Stops the polling and any running download before returning, so its page cannot trigger
+        // results later.
+        timer.Stop();
         Execute.kill("URLDownload.exe");
         userClosingFlag = false;
         mf.Show();

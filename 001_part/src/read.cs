@@ -333,22 +333,25 @@ class KeywordSearch : System.Windows.Forms.Form {	//検索結果一覧
         int cnt=0;
         foreach(string str in files1){
             // Commas are stripped from the raw entry first because the configured replacement
-            // pattern is expected to insert commas as field separators; the Split below relies on
-            // at least five fields (title, writer, page info, extra, URL).
+            // pattern is expected to insert commas as field separators; only entries with at
+            // least five fields (title, writer, page info, extra, URL) are listed.
             string work=str.Replace(",","");
             work=System.Text.RegularExpressions.Regex.Replace(work,ini["KeywordSearch","divSearch"],ini["KeywordSearch","divReplace"]);
             work=System.Text.RegularExpressions.Regex.Replace(work,"<.*?>|&.*?;","");
             // Fields after splitting: txt[0] title, txt[1] writer, txt[2] page/type text, txt[3]
             // shown as-is, txt[4] the URL stored in files1.
             string[] txt=work.Split(',');
+            if(txt.Length<5){
+                continue;
+            }
             txt[0]=txt[0].Trim();
             lb1.Items.Add(txt[0]+"("+txt[1]+") "+txt[2]+" "+txt[3]);
-            // files1 is overwritten in place with URLs; its Length stays the count of result rows,
+            // files1 is overwritten in place with URLs and cut to the count of result rows below,
             // which later code uses to tell result rows from page-link rows.
             files1[cnt]=txt[4];
             // Characters not allowed in Windows file names, plus any leftover tags, are removed
             // because title is used as a folder and INI file name in touroku().
-            title[cnt]=System.Text.RegularExpressions.Regex.Replace(txt[0],"[\\/:*?\"<>|]|<.*?>","");
+            title[cnt]=System.Text.RegularExpressions.Regex.Replace(txt[0],"[\\\\/:*?\"<>|]|<.*?>","");
             // A one-shot work ("短編") is recorded as one page; other entries take their page count
             // from the configured number pattern.
             int t=txt[2].IndexOf("短編");
@@ -364,6 +367,7 @@ class KeywordSearch : System.Windows.Forms.Form {	//検索結果一覧
             writer[cnt]=txt[1];
             cnt++;
         }
+        System.Array.Resize(ref files1,cnt);
         // The page links are parsed after the result rows, so in the list every index at or above
         // files1.Length is a pagination row.
         html=Analyze.html(html);
@@ -380,9 +384,10 @@ class KeywordSearch : System.Windows.Forms.Form {	//検索結果一覧
             }
         }
         lb1.EndUpdate();
-        // SetSelected(0) assumes the list is not empty; with no results and no page links there is
-        // no item 0.
-        lb1.SetSelected(0,true);
+        // With no results and no page links there is no item 0 to select.
+        if(lb1.Items.Count>0){
+            lb1.SetSelected(0,true);
+        }
         lb1.Refresh();
         lb1.Focus();
         scr.PlaySound0(Program.folder+"\\wav\\s02.wav");
@@ -631,6 +636,7 @@ class AllSearch : System.Windows.Forms.Form {	//キーワードを指定して�
     }
     void back()
     {
+        timer.Stop();
         Execute.kill("URLDownload.exe");
         userClosingFlag = false;
         mf.Show();

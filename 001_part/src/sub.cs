@@ -80,21 +80,21 @@ class Kanren : Form{
 		int cc=0;
 		foreach(string f1 in files1){
 			// Commas are removed first, so the only commas left are the field separators that the
-			// replace pattern adds. At least four fields are expected: title, status, text and
-			// URL.
+			// replace pattern adds. Only fragments with at least four fields are listed: title,
+			// status, text and URL.
 			string f2=f1.Replace(",","");
 			f2=System.Text.RegularExpressions.Regex.Replace(f2,ini["kanren","search"],ini["kanren","replace"]);
-			if(f2!=""){
+			if(f2.Split(',').Length>=4){
 				f2=System.Text.RegularExpressions.Regex.Replace(f2,"<.*?>|&.*?;","");
 				string[] ls=f2.Split(',');
 				lb1.Items.Add(ls[0]+"("+ls[1]+") "+ls[2]);
 				// Entries are compacted, so files1[cc] is overwritten with the URL for list row
-				// cc. Rows that became empty are skipped, which keeps the row index and the array
+				// cc. Other fragments are skipped, which keeps the row index and the array
 				// index in step.
 				files1[cc]=ls[3];
 				// Characters not allowed in Windows file names are stripped, because the title
 				// becomes a file name and a folder name under data.
-				title[cc]=System.Text.RegularExpressions.Regex.Replace(ls[0],"[\\/:*?\"<>|]|<.*?>","");
+				title[cc]=System.Text.RegularExpressions.Regex.Replace(ls[0],"[\\\\/:*?\"<>|]|<.*?>","");
 				int kk=ls[1].IndexOf("短編");
 				if(kk==-1){
 					number[cc]=System.Text.RegularExpressions.Regex.Replace(ls[1],ini["KeywordSearch","numberSearch"],ini["KeywordSearch","numberReplace"]);
@@ -109,8 +109,9 @@ class Kanren : Form{
 			}
 		}
 		lb1.EndUpdate();
-		// Throws when the list is empty.
-		lb1.SetSelected(0,true);
+		if(lb1.Items.Count>0){
+			lb1.SetSelected(0,true);
+		}
 		lb1.Refresh();
 		lb1.Focus();
 		scr.PlaySound0(Program.folder+"\\wav\\s02.wav");
@@ -189,7 +190,9 @@ class Kanren : Form{
 	private void touroku(){
 		t=1;
 		int index=lb1.SelectedIndex;
-		// Needs a selected row. SelectedIndex -1 would throw here.
+		if(index<0){
+			return;
+		}
 		string dir1=current+"\\data\\"+title[index];
 		ini=new IniFile(dir1+".ini");
 		ini["source","title"]=title[index];
@@ -296,7 +299,7 @@ class Writer : Form{
 			if(ls.Length==4){
 				lb1.Items.Add(ls[0]+"("+ls[1]+") "+ls[2]);
 				files1[cc]=ls[3];
-				title[cc]=System.Text.RegularExpressions.Regex.Replace(ls[0],"[\\/:*?\"<>|]|<.*?>","");
+				title[cc]=System.Text.RegularExpressions.Regex.Replace(ls[0],"[\\\\/:*?\"<>|]|<.*?>","");
 				int kk=ls[1].IndexOf("短編");
 				if(kk==-1){
 					number[cc]=System.Text.RegularExpressions.Regex.Replace(ls[1],ini["KeywordSearch","numberSearch"],ini["KeywordSearch","numberReplace"]);
@@ -321,7 +324,7 @@ class Writer : Form{
 		foreach(string f2 in files2){
 			string f3=System.Text.RegularExpressions.Regex.Replace(f2,ini["writer","aSearch"],ini["writer","aReplace"]);
 			f3=System.Text.RegularExpressions.Regex.Replace(f3,"<.*?>|[ \u3000\t]","");
-			if(f3!=""){
+			if(f3.Contains(",")){
 				string[] ls=f3.Split(',');
 				// A page row has the form "<n>page,<url>". AddSearch splits on the comma, so the
 				// URL itself must contain no comma.
@@ -331,7 +334,9 @@ class Writer : Form{
 
 
 		lb1.EndUpdate();
-		lb1.SetSelected(0,true);
+		if(lb1.Items.Count>0){
+			lb1.SetSelected(0,true);
+		}
 		lb1.Refresh();
 		lb1.Focus();
 		scr.PlaySound0(Program.folder+"\\wav\\s02.wav");
@@ -439,6 +444,10 @@ class Writer : Form{
 	private void touroku(){
 		t=1;
 		int index=lb1.SelectedIndex;
+		// Page-link rows and an empty selection have no work to register.
+		if(index<0||index>=cc){
+			return;
+		}
 		string dir1=current+"\\data\\"+title[index];
 		ini=new IniFile(dir1+".ini");
 		ini["source","title"]=title[index];
@@ -541,7 +550,7 @@ class Bookmark : Form{
 			if(ls.Length==5){
 				lb1.Items.Add(ls[0]+"("+ls[1]+") "+ls[2]+" "+ls[3]);
 				files1[cc]=ls[4];
-				title[cc]=System.Text.RegularExpressions.Regex.Replace(ls[0],"[\\/:*?\"<>|]|<.*?>","");
+				title[cc]=System.Text.RegularExpressions.Regex.Replace(ls[0],"[\\\\/:*?\"<>|]|<.*?>","");
 				int kk=ls[2].IndexOf("短編");
 				if(kk==-1){
 					number[cc]=System.Text.RegularExpressions.Regex.Replace(ls[2],ini["KeywordSearch","numberSearch"],ini["KeywordSearch","numberReplace"]);
@@ -565,7 +574,7 @@ class Bookmark : Form{
 			// bookmark ones.
 			string f3=System.Text.RegularExpressions.Regex.Replace(f2,ini["writer","aSearch"],ini["writer","aReplace"]);
 			f3=System.Text.RegularExpressions.Regex.Replace(f3,"<.*?>|[ \u3000\t]","");
-			if(f3!=""){
+			if(f3.Contains(",")){
 				string[] ls=f3.Split(',');
 				lb1.Items.Add(ls[0]+"page,"+ini["bookmark","URL"]+ini["wbm","id"]+"/"+ls[1]);
 			}
@@ -573,7 +582,9 @@ class Bookmark : Form{
 
 
 		lb1.EndUpdate();
-		lb1.SetSelected(0,true);
+		if(lb1.Items.Count>0){
+			lb1.SetSelected(0,true);
+		}
 		lb1.Refresh();
 		lb1.Focus();
 		scr.PlaySound0(Program.folder+"\\wav\\s02.wav");
@@ -674,6 +685,10 @@ class Bookmark : Form{
 	private void touroku(){
 		t=1;
 		int index=lb1.SelectedIndex;
+		// Page-link rows and an empty selection have no work to register.
+		if(index<0||index>=cc){
+			return;
+		}
 		string dir1=current+"\\data\\"+title[index];
 		ini=new IniFile(dir1+".ini");
 		ini["source","title"]=title[index];
