@@ -106,6 +106,32 @@ public class ReadingTests
         });
     }
 
+    // An empty list, or a work with no history, gives Enter nothing to read.
+    [Fact]
+    public void EnterWithNothingSelectedDoesNothing()
+    {
+        Suite.Run(s =>
+        {
+            Form f = s.Main();
+            Suite.Key(f, "lb1Event", Keys.Return);
+            Assert.True(f.Visible);
+            Form st = s.Storage("all");
+            Suite.Key(st, "lb1Event", Keys.Return);
+            Assert.True(st.Visible);
+            s.Work("storage/all", Cat, "n0001");
+            st = s.Storage("all");
+            s.On("MarkRead", d =>
+            {
+                Suite.Key(d, "lb1Event", Keys.Return);
+                Assert.True(d.Visible);
+                Suite.Call(d, "btn1event", null, EventArgs.Empty);
+            });
+            Suite.Call(st, "histread_Click", null, EventArgs.Empty);
+            s.Wait();
+            Assert.False(File.Exists(Path.Combine(s.Dir, "reading.log")));
+        });
+    }
+
     [Fact]
     public void DeleteAsksAndRemovesTheWorkOrAll()
     {
@@ -160,6 +186,7 @@ public class ReadingTests
             File.WriteAllText(Path.Combine(s.Dir, "data", Cat, "p00001.txt"), "x");
             string target = MoveTo(s, f);
             Assert.True(File.Exists(Path.Combine(target, Cat, "p00001.txt")));
+            Assert.True(File.Exists(Path.Combine(target, Cat + ".ini")));
             Assert.False(File.Exists(Path.Combine(s.Dir, "data", Cat + ".ini")));
             Assert.False(Directory.Exists(Path.Combine(s.Dir, "data", Cat)));
         });
@@ -262,6 +289,7 @@ public class ReadingTests
             Suite.Select(st, Array.IndexOf(Suite.Items(st), Cat + "(3page) "));
             string target = MoveTo(s, st);
             Assert.True(Directory.Exists(Path.Combine(target, Cat)));
+            Assert.True(File.Exists(Path.Combine(target, Cat + ".ini")));
             Assert.Equal(new[] { "星の海を渡る(3page) " }, Suite.Items(st));
             s.On("MessageBoxForm", d => Suite.Answer(d, "Yes"));
             Suite.Call(st, "del_Click", null, EventArgs.Empty);

@@ -419,12 +419,18 @@ class MyForm : Form
     
     private void read1(){
         int num = lb1.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         SetIni();
         Execute.start2( exePath, "" , 1);
         back();
     }
     private void startRead1(){
         int num = lb1.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         
         SetIni();
         ini["startup", "mode"] = "2";
@@ -434,6 +440,9 @@ class MyForm : Form
     
     private void pageRead1(){
         int num = lb1.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         
         SetIni();
         ini["startup", "mode"] = "2";
@@ -446,6 +455,9 @@ class MyForm : Form
     private void MarkRead(){
 
         int num = lb1.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         
         SetIni();
         ini["startup", "mode"] = "2";
@@ -461,6 +473,9 @@ class MyForm : Form
     /// </summary>
     private void total(){
         int num = lb1.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         li1 = num;
         ini = new IniFile(files1[num]);
         
@@ -537,6 +552,9 @@ class MyForm : Form
     /// </summary>
     private void FolMove(){
         int num = lb1.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         li1     = num;
         
         // When the last row is being moved, the remembered index steps back by one, so add1 can
@@ -548,7 +566,7 @@ class MyForm : Form
         string folname  = Path.GetDirectoryName(   files1[num] );
         string fol2     = SetDialog.folder();
         // Both paths end in the ini's base name. For data\abc.ini chosen into D:\x, the folder
-        // data\abc is copied to D:\x\abc.
+        // data\abc is copied to D:\x\abc and the ini to D:\x\abc.ini.
         folname         = folname + "\\" + filename;
         fol2            = fol2.TrimEnd('\\') + "\\" + filename;
         DialogResult result = MessageBox.Show(folname + "を" + fol2 + "へ移動してもよろしいですか？",
@@ -561,6 +579,7 @@ class MyForm : Form
             
             try{
                 SetFile.CopyDirectory( folname, fol2 );
+                File.Copy( files1[num], fol2 + ".ini", true );
             } catch {
                 result = MessageBox.Show( "移動できませんでした。", 
                 "質問",
@@ -590,6 +609,9 @@ class MyForm : Form
     /// </summary>
     private void FolderMove(){
         int num     = lb1.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         li1         = num;
         if( li1 >= lb1.Items.Count-1 && li1 > 0 ){
             li1--;
@@ -625,6 +647,9 @@ class MyForm : Form
     /// </summary>
     private void FolderDelete(){
         int num = lb1.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         
         DialogResult result = MessageBox.Show("このタイトルを削除しますか？", 
         "質問",
@@ -704,6 +729,9 @@ class MyForm : Form
     /// </summary>
     private void KanrenList(){
         int num      = lb1.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         ini          = new IniFile(files1[num]);
         
         Execute.kill("URLDownload.exe");
@@ -727,6 +755,9 @@ class MyForm : Form
     /// </summary>
     private void writerBookmark(){
         int num      = lb1.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         ini          = new IniFile(files1[num]);
         
         Execute.kill("URLDownload.exe");
@@ -782,6 +813,9 @@ class MyForm : Form
     
     private void textsave(){
         int num = lb1.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         SetIni();
         ini["startup", "switch"] = "0";
         ini["startup", "index"]  = "0";
@@ -835,6 +869,9 @@ class MyForm : Form
     //キーワード検索用
     private void KeywordSearch(){
         int num = lb2.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         Execute.kill("URLDownload.exe");
         Execute.process( URLPath , files2[num] , 1 ,  0);
         lv = 22;
@@ -859,6 +896,9 @@ class MyForm : Form
     
     private void pageSearch(){
         int num = lb2.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         ini = new IniFile(iniPath);
         ini["pagesearch", "URL1"]  = files2[num];
         PageSearch frm = new PageSearch(this);
@@ -962,12 +1002,18 @@ class MyForm : Form
     
     private void read3(){
         int num = lb3.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         SetIni3();
         Execute.start2( exePath2, "" , 1);
         back();
     }
     private void startRead3(){
         int num = lb3.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         
         SetIni3();
         ini["startup", "mode"] = "2";
@@ -977,6 +1023,9 @@ class MyForm : Form
     
     private void pageRead3(){
         int num = lb3.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         
         SetIni3();
         ini["startup", "mode"] = "2";
@@ -989,6 +1038,9 @@ class MyForm : Form
     private void MarkRead3(){
 
         int num = lb3.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         
         SetIni3();
         ini["startup", "mode"] = "2";
@@ -1003,6 +1055,9 @@ class MyForm : Form
     /// </summary>
     private void FolderDelete3(){
         int num = lb3.SelectedIndex;
+        if( num < 0 ){
+            return;
+        }
         
         DialogResult result = MessageBox.Show("このタイトルを削除しますか？", 
         "質問",

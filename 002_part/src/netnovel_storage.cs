@@ -213,6 +213,9 @@ class MyForm : Form {
     /// </summary>
     private void read1() {
         int idx = this.lb1.SelectedIndex;
+        if (idx < 0) {
+            return;
+        }
 
         this.SetIni();
         Execute.kill("URLDownload.exe");
@@ -222,6 +225,9 @@ class MyForm : Form {
 
     private void startRead1() {
         int idx = this.lb1.SelectedIndex;
+        if (idx < 0) {
+            return;
+        }
 
         this.SetIni();
         this.ini["startup", "mode"] = "2";
@@ -236,6 +242,9 @@ class MyForm : Form {
     /// </summary>
     private void pageRead1() {
         int idx = this.lb1.SelectedIndex;
+        if (idx < 0) {
+            return;
+        }
 
         this.SetIni();
         this.ini["startup", "mode"] = "2";
@@ -246,6 +255,9 @@ class MyForm : Form {
 
     private void MarkRead() {
         int idx = this.lb1.SelectedIndex;
+        if (idx < 0) {
+            return;
+        }
 
         this.SetIni();
         this.ini["startup", "mode"] = "2";
@@ -260,6 +272,9 @@ class MyForm : Form {
     /// </summary>
     private void total() {
         int idx = this.lb1.SelectedIndex;
+        if (idx < 0) {
+            return;
+        }
         this.li1 = idx;
         this.ini = new IniFile(files1[idx]);
         Execute.kill("URLDownload.exe");
@@ -340,6 +355,9 @@ class MyForm : Form {
 
     private void FolMove() {
         int idx = this.lb1.SelectedIndex;
+        if (idx < 0) {
+            return;
+        }
         this.li1 = idx;
         // When the last row is removed, the remembered row moves up one. For example, with 5 rows
         // and row 4 moved, li1 becomes 3 and stays valid for add1.
@@ -363,9 +381,10 @@ class MyForm : Form {
 
         if (result == DialogResult.Yes) {
             try {
-                // The copy happens first, and the ini and folder are deleted only after it. If the
+                // The copies happen first, and the ini and folder are deleted only after them. If a
                 // copy fails, the method returns before anything is deleted.
                 SetFile.CopyDirectory(source, dir);
+                File.Copy(files1[idx], dir + ".ini", true);
             } catch {
                 result = MessageBox.Show("移動できませんでした。",
                     "質問",
@@ -390,6 +409,9 @@ class MyForm : Form {
     /// </summary>
     private void FolderMove() {
         int idx = this.lb1.SelectedIndex;
+        if (idx < 0) {
+            return;
+        }
 
         if (this.swc == 1) {
             string sourcePath1 = this.files1[idx];
@@ -429,6 +451,9 @@ class MyForm : Form {
 
     private void FolderDelete() {
         int idx = this.lb1.SelectedIndex;
+        if (idx < 0) {
+            return;
+        }
 
         DialogResult result = MessageBox.Show("このタイトルを削除しますか？",
             "質問",
@@ -491,6 +516,9 @@ class MyForm : Form {
 
     private void KanrenList() {
         int idx = this.lb1.SelectedIndex;
+        if (idx < 0) {
+            return;
+        }
         this.ini = new IniFile(files1[idx]);
         Execute.kill("URLDownload.exe");
         Execute.process(URLPath, this.ini["source", "URL"], 1, 0);
@@ -513,6 +541,9 @@ class MyForm : Form {
     /// </summary>
     private void writerBookmark() {
         int idx = this.lb1.SelectedIndex;
+        if (idx < 0) {
+            return;
+        }
         this.ini = new IniFile(files1[idx]);
         Execute.kill("URLDownload.exe");
         Execute.process(URLPath, this.ini["source", "URL"], 1, 0);
@@ -575,6 +606,9 @@ class MyForm : Form {
     /// </summary>
     private void textsave() {
         int idx = this.lb1.SelectedIndex;
+        if (idx < 0) {
+            return;
+        }
 
         this.SetIni();
         this.ini["startup", "switch"] = "0";
@@ -960,6 +994,9 @@ class MarkRead : Form {
             // The chosen entry moves to the top of the history before the reader starts in mode
             // "3" with mark "1".
             int idx = this.lb1.SelectedIndex;
+            if (idx < 0) {
+                return;
+            }
 
             this.ini = new IniFile(current + "\\netnovel_setings.ini");
             this.ini["startup", "mode"] = "3";
