@@ -675,10 +675,10 @@ class Execute
         //startメソッドでプロセスを起動する
         System.Diagnostics.Process process = System.Diagnostics.Process.Start(processStartInfo);
         //終了まで待つ
-        if (sw2 == 1)
+        // Process.Start returns null when the shell hands the file to an already running
+        // process; then there is nothing to wait for.
+        if (sw2 == 1 && process != null)
         {
-            // Process.Start can return null when the shell reuses an existing process, and then
-            // waiting throws.
             process.WaitForExit();
         }
     }

@@ -11,7 +11,7 @@ class MyForm : Form {
 	}
 	void add() {
 		string dirpath;
-		dirpath = Program.filepath;
+		dirpath = Program.folder+@"\data";
 		string[] files;
 		files = System.IO.Directory.GetFiles(dirpath,"*.ini");
 		foreach (var file in files) {

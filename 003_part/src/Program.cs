@@ -42,6 +42,7 @@ class Program
                 wc.Headers.Add("User-Agent",
                                "Mozilla/5.0 (Windows NT 6.3; Trident/7.0; rv:11.0) like Gecko");
 				Byte[] httpData = wc.DownloadData( url );
+				wc.Dispose();
 			Encoding enc = Encoding.UTF8;
 			html = enc.GetString(httpData);
 
