@@ -9,9 +9,9 @@ done
 gcc -shared -fPIC -O2 -o out/libwinstub.so stubs/winstub.c
 cp out/libwinstub.so out/tool/
 gcc -O2 -o out/PCTalker stubs/PCTalker.c
-cp 001_part/wav/*.wav out/wav/
-cp 001_part/wav/b2.wav 001_part/wav/s02.wav out/tool/wav/
-[ -f out/netnovel_setings.ini ] || cp 001_part/netnovel_setings.ini out/
+cp netnovel_main/wav/*.wav out/wav/
+cp netnovel_main/wav/b2.wav netnovel_main/wav/s02.wav out/tool/wav/
+[ -f out/netnovel_setings.ini ] || cp netnovel_main/netnovel_setings.ini out/
 dotnet build build/netnovel.slnx -nologo -v q
 cp out/netnovel_reading1.exe out/netnovel_reading2.exe
 cp out/netnovel_reading1.exe.config out/netnovel_reading2.exe.config

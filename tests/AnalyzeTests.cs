@@ -3,7 +3,7 @@ using System.IO;
 using System.Text;
 using Xunit;
 
-// Page-parsing rules in Analyze and the encoding choice of SetFile.ReadTextFile (001_part helpers).
+// Page-parsing rules in Analyze and the encoding choice of SetFile.ReadTextFile (netnovel_main helpers).
 public class AnalyzeTests
 {
     static object Run(string type, string method, params object[] args)

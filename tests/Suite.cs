@@ -20,7 +20,7 @@ public class Suite : IDisposable
     {
         Dir = Path.Combine(Path.GetTempPath(), "nn" + Guid.NewGuid().ToString("N").Substring(0, 8));
         Copy(Out, Dir);
-        File.Copy(Path.Combine(Out, "..", "001_part", "netnovel_setings.ini"), Path.Combine(Dir, "netnovel_setings.ini"), true);
+        File.Copy(Path.Combine(Out, "..", "netnovel_main", "netnovel_setings.ini"), Path.Combine(Dir, "netnovel_setings.ini"), true);
     }
 
     public const string Site = "http://127.0.0.1:8931/";
