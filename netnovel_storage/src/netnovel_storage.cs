@@ -371,7 +371,7 @@ class MyForm : Form {
         // The page folder has the same name as the ini file without its extension, so both move as
         // a pair.
         source = source + "\\" + target;
-        dir = dir.TrimEnd(new char[] { '\\' }) + "\\" + target;
+        dir = dir.TrimEnd('\\') + "\\" + target;
 
         DialogResult result = MessageBox.Show(source + "を" + dir + "へ移動してもよろしいですか？",
             "質問",
@@ -568,14 +568,14 @@ class MyForm : Form {
         content = Regex.Replace(content, this.ini["wbm", "search"], this.ini["wbm", "replace"]);
         this.ini["wbm", "URL"] = content;
 
-        string[] str = content.Split(new char[] { '/' });
-        this.ini["wbm", "id"] = str[3];
+        string[] list = content.Split('/');
+        this.ini["wbm", "id"] = list[3];
         // fol "1" uses the [writer] base URL and any other value uses the [bookmark] base URL. The
         // id is appended to the chosen base URL, followed by a trailing slash.
         if (fol == "1") {
-            content = this.ini["writer", "URL"] + str[3] + "/";
+            content = this.ini["writer", "URL"] + list[3] + "/";
         } else {
-            content = this.ini["bookmark", "URL"] + str[3] + "/";
+            content = this.ini["bookmark", "URL"] + list[3] + "/";
         }
         Execute.kill("URLDownload.exe");
         Execute.process(URLPath, content, 1, 0);
@@ -617,91 +617,90 @@ class MyForm : Form {
         f.ShowDialog();
     }
 
-    //------ここから---------------
     private void SetMenu1() {
         this.menuStrip1 = new MenuStrip();
         this.SuspendLayout();
         this.menuStrip1.SuspendLayout();
 
-        ToolStripMenuItem tool2 = new ToolStripMenuItem();
-        tool2.Text = "top(&T)";
-        this.menuStrip1.Items.Add(tool2);
+        ToolStripMenuItem top = new ToolStripMenuItem();
+        top.Text = "top(&T)";
+        this.menuStrip1.Items.Add(top);
         {
             ToolStripMenuItem read = new ToolStripMenuItem();
             read.Text = "読み上げ(&R)\tenter";
             read.Click += new EventHandler(this.read_Click);
-            tool2.DropDownItems.Add(read);
+            top.DropDownItems.Add(read);
 
             ToolStripMenuItem hist = new ToolStripMenuItem();
             hist.Text = "しおりから読み上げ(&M)\tCtrl + M";
             hist.ShortcutKeys = Keys.M | Keys.Control;
             hist.ShowShortcutKeys = true;
             hist.Click += new EventHandler(this.histread_Click);
-            tool2.DropDownItems.Add(hist);
+            top.DropDownItems.Add(hist);
 
             ToolStripMenuItem pageread = new ToolStripMenuItem();
             pageread.Text = "ページを指定して読み上げ(&P)\tCtrl + P";
             pageread.ShortcutKeys = Keys.P | Keys.Control;
             pageread.ShowShortcutKeys = true;
             pageread.Click += new EventHandler(this.pageread_Click);
-            tool2.DropDownItems.Add(pageread);
+            top.DropDownItems.Add(pageread);
 
             ToolStripMenuItem fastread = new ToolStripMenuItem();
             fastread.Text = "初めから読み上げ(&F)\tCtrl + enter";
             fastread.ShortcutKeys = Keys.Enter | Keys.Control;
             fastread.ShowShortcutKeys = true;
             fastread.Click += new EventHandler(this.fastread_Click);
-            tool2.DropDownItems.Add(fastread);
+            top.DropDownItems.Add(fastread);
 
             ToolStripMenuItem lastpage = new ToolStripMenuItem();
             lastpage.Text = "続きのページ数を取得(&L)\tCtrl + C";
             lastpage.ShortcutKeys = Keys.C | Keys.Control;
             lastpage.ShowShortcutKeys = true;
             lastpage.Click += new EventHandler(this.lastpage_Click);
-            tool2.DropDownItems.Add(lastpage);
+            top.DropDownItems.Add(lastpage);
 
             ToolStripMenuItem connection = new ToolStripMenuItem();
             connection.Text = "関連小説リスト";
             connection.Click += new EventHandler(this.connection_Click);
-            tool2.DropDownItems.Add(connection);
+            top.DropDownItems.Add(connection);
 
             ToolStripMenuItem write = new ToolStripMenuItem();
             write.Text = "作者小説リスト";
             write.Click += new EventHandler(this.write_Click);
-            tool2.DropDownItems.Add(write);
+            top.DropDownItems.Add(write);
 
             ToolStripMenuItem book = new ToolStripMenuItem();
             book.Text = "作者ブックマークリスト";
             book.Click += new EventHandler(this.book_Click);
-            tool2.DropDownItems.Add(book);
+            top.DropDownItems.Add(book);
+
+            ToolStripMenuItem text = new ToolStripMenuItem();
+            text.Text = "作品をテキストで保存(&T)\tCtrl + Space";
+            text.ShortcutKeys = Keys.Space | Keys.Control;
+            text.ShowShortcutKeys = true;
+            text.Click += new EventHandler(this.text_Click);
+            top.DropDownItems.Add(text);
 
             ToolStripMenuItem copy = new ToolStripMenuItem();
-            copy.Text = "作品をテキストで保存(&T)\tCtrl + Space";
-            copy.ShortcutKeys = Keys.Space | Keys.Control;
+            copy.Text = "作品を別のフォルダに移動(&S)\tCtrl + S";
+            copy.ShortcutKeys = Keys.S | Keys.Control;
             copy.ShowShortcutKeys = true;
-            copy.Click += new EventHandler(this.text_Click);
-            tool2.DropDownItems.Add(copy);
-
-            ToolStripMenuItem copy2 = new ToolStripMenuItem();
-            copy2.Text = "作品を別のフォルダに移動(&S)\tCtrl + S";
-            copy2.ShortcutKeys = Keys.S | Keys.Control;
-            copy2.ShowShortcutKeys = true;
-            copy2.Click += new EventHandler(this.copy_Click);
-            tool2.DropDownItems.Add(copy2);
+            copy.Click += new EventHandler(this.copy_Click);
+            top.DropDownItems.Add(copy);
 
             ToolStripMenuItem del = new ToolStripMenuItem();
             del.Text = "作品を削除\tDelete";
             del.ShortcutKeys = Keys.Delete;
             del.ShowShortcutKeys = true;
             del.Click += new EventHandler(this.del_Click);
-            tool2.DropDownItems.Add(del);
+            top.DropDownItems.Add(del);
 
             ToolStripMenuItem alldel = new ToolStripMenuItem();
             alldel.Text = "タイトルリストをすべて削除\tCtrl + Delete";
             alldel.ShortcutKeys = Keys.Delete | Keys.Control;
             alldel.ShowShortcutKeys = true;
             alldel.Click += new EventHandler(this.alldel_Click);
-            tool2.DropDownItems.Add(alldel);
+            top.DropDownItems.Add(alldel);
         }
         
         this.Controls.Add(this.menuStrip1);
@@ -861,9 +860,9 @@ class PageRead : Form {
         this.ini["startup", "mode"] = "2";
         this.ini["startup", "page"] = tb.Text;
 
-        string url = current + "\\netnovel_reading1.exe";
+        string exe = current + "\\netnovel_reading1.exe";
         Execute.kill("URLDownload.exe");
-        Execute.start2(url, "", 1);
+        Execute.start2(exe, "", 1);
         Application.ExitThread();
     }
 
@@ -968,17 +967,17 @@ class MarkRead : Form {
         this.file = this.ini["startup", "inifile"];
         this.ini = new IniFile(this.file);
         this.buf = "";
-        int sw = 0;
+        int count = 0;
         for (int i = 1; i < 11; i++) {
-            string str = this.ini["history", i + ""];
-            if (!(str == "")) {
-                sw++;
+            string str = this.ini["history", i.ToString()];
+            if (str != "") {
+                count++;
                 this.lb1.Items.Add(str);
                 this.buf = this.buf + str + "\r\n";
             }
         }
         // With no history, nothing is selected, and SelectedIndex stays -1.
-        if (sw == 0) {
+        if (count == 0) {
             return;
         }
         this.lb1.SetSelected(0, true);
@@ -1013,7 +1012,7 @@ class MarkRead : Form {
             array[idx] = "";
             this.buf = string.Join("\r\n", array);
             this.buf = tmp + "\r\n" + this.buf;
-            this.buf = this.buf.TrimEnd(new char[0]);
+            this.buf = this.buf.TrimEnd();
             array = this.buf.Split(sp, StringSplitOptions.RemoveEmptyEntries);
             int n = array.Length;
             // Only ten history keys exist, so at most ten entries are written back.
@@ -1024,9 +1023,9 @@ class MarkRead : Form {
                 this.ini["history", (i + 1).ToString()] = i < n ? array[i] : "";
             }
 
-            string url = current + "\\netnovel_reading1.exe";
+            string exe = current + "\\netnovel_reading1.exe";
             Execute.kill("URLDownload.exe");
-            Execute.start2(url, "", 1);
+            Execute.start2(exe, "", 1);
             Application.ExitThread();
         }
     }
