@@ -542,7 +542,7 @@ class MyForm : Form
         ini["source", "allpage"] = num;
         add1();
         scr.PlaySound0(Program.folder + "\\wav\\s02.wav");
-        scr.speaking( num.ToString() + "page" );
+        scr.speaking( num + "page" );
     }
     
     /// <summary>

@@ -219,7 +219,7 @@ class SetDialog
         if (ofdlog.ShowDialog() == DialogResult.OK)
         {
             //ファイル読込
-            res = ofdlog.FileName.ToString();
+            res = ofdlog.FileName;
         }
         else
         {
@@ -381,8 +381,7 @@ class SetFile
 
     public static void uSave(string path, string str)
     {
-        Encoding enc = Encoding.GetEncoding("UTF-8");
-        // enc is not passed, so this also writes UTF-8 without a byte order mark. WriteLine adds a
+        // StreamWriter writes UTF-8 without a byte order mark by default. WriteLine adds a
         // trailing line break to the saved text.
         StreamWriter writer = new StreamWriter(path, false);
         writer.WriteLine(str);
@@ -398,8 +397,7 @@ class SetFile
 
     public static void delete(string path)
     {
-        string deleteFile = path;
-        FileInfo fi = new FileInfo(deleteFile);
+        FileInfo fi = new FileInfo(path);
 
         //ファイルが存在して、かつ読み込み専用属性がついていたら
         if (fi.Exists && (fi.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
