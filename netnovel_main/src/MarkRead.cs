@@ -118,8 +118,8 @@ class MarkRead : Form{
 				ini["history",(i+1).ToString()]=i<cc?items[i]:"";
 			}			
 			Execute.kill("URLDownload.exe");
-			string nx=current+"\\netnovel_reading1.exe";
-			Execute.start2(nx,"",1);
+			string exe=current+"\\netnovel_reading1.exe";
+			Execute.start2(exe,"",1);
 			Application.ExitThread();	
 		} 
 	}

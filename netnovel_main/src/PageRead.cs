@@ -108,8 +108,8 @@ class PageRead : Form{
 		ini["startup","page"]=tb.Text;
 		// Any running download helper is killed before the reader starts.
 		Execute.kill("URLDownload.exe");
-		string nx=current+"\\netnovel_reading1.exe";
-		Execute.start2(nx,"",1);
+		string exe=current+"\\netnovel_reading1.exe";
+		Execute.start2(exe,"",1);
 		// Ends this UI thread's message loop after the reader process has been started.
 		Application.ExitThread();	
 	}

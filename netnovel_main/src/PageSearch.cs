@@ -65,10 +65,10 @@ class PageSearch : Form
         b3.Click += btn3;
 
         this.KeyPreview = true;
-        this.KeyDown += formClick;
+        this.KeyDown += formKeyDown;
     }
 
-    void formClick(object sender, KeyEventArgs e)
+    void formKeyDown(object sender, KeyEventArgs e)
     {
         switch (e.KeyCode)
         {
@@ -130,9 +130,9 @@ class PageSearch : Form
         }
 
         // For example URL1 "x?a=1&keyword=1", URL2 "&p=" and page 3 give "x?a=1&p=3".
-        string ed = tmp_url1 + tmp_url2 + page;
+        string url = tmp_url1 + tmp_url2 + page;
 
-        Execute.process(current + "\\tool\\URLDownload.exe", ed, 1, 0);
+        Execute.process(current + "\\tool\\URLDownload.exe", url, 1, 0);
 
         timer.Start();
     }
@@ -165,9 +165,9 @@ class PageSearch : Form
     /// </summary>
     public void MyTimer(object sender, System.Timers.ElapsedEventArgs e)
     {
-        string fi_fn = current + "\\tool\\tmp.html";
+        string file = current + "\\tool\\tmp.html";
 
-        if (File.Exists(fi_fn))
+        if (File.Exists(file))
         {
             _allSearch();
         }

@@ -12,8 +12,8 @@ class Program
     [STAThread]
     public static void Main(string[] args)
     {
-        string guid = "netnovel_C#_hsp";
-        System.Threading.Mutex mutex = new System.Threading.Mutex(false, guid);
+        string mutexName = "netnovel_C#_hsp";
+        System.Threading.Mutex mutex = new System.Threading.Mutex(false, mutexName);
         bool hasHandle = false;
         try
         {

@@ -131,9 +131,9 @@ class TextSave : System.Windows.Forms.Form {	//テキスト保存
         tb2.Text=ini["source","URL"];
         // int.Parse throws if the story file has no numeric page value. The suggested start is the
         // page after the saved one, for example saved page 5 gives 6.
-        int ff=int.Parse(ini["source","page"]);
-        ff++;
-        tb3.Text=ff.ToString();
+        int page=int.Parse(ini["source","page"]);
+        page++;
+        tb3.Text=page.ToString();
         tb4.Text=ini["source","allpage"];
     }
     void b1event(object sender , System.EventArgs e){

@@ -573,7 +573,7 @@ class AllSearch : System.Windows.Forms.Form {	//キーワードを指定して�
         this.b1.Click += new System.EventHandler(btn1);
         this.b3.Click += new System.EventHandler(btn3);
         KeyPreview = true;
-        KeyDown += new System.Windows.Forms.KeyEventHandler(formClick);
+        KeyDown += new System.Windows.Forms.KeyEventHandler(formKeyDown);
     }
     //***タイマーのセット***//
     public void SetTimer(){
@@ -614,7 +614,7 @@ class AllSearch : System.Windows.Forms.Form {	//キーワードを指定して�
             System.Windows.Forms.Application.ExitThread();
         }
     }
-    void formClick(object sender , System.Windows.Forms.KeyEventArgs e){
+    void formKeyDown(object sender , System.Windows.Forms.KeyEventArgs e){
     }
     //***tbコントロールでのイベントを規定するメソッド***//
     void tbEvent(object sender , System.Windows.Forms.PreviewKeyDownEventArgs e){

@@ -234,7 +234,7 @@ class Writer : Form{
 	private string[] number;
 	private string[] type;
 	private string[] writer;
-	private string write;
+	private string writerName;
 	private string item;
 
 	private IniFile ini;
@@ -283,8 +283,8 @@ class Writer : Form{
 		writer=new string[files1.Length];
 		type=new string[files1.Length];
 		// The author name is taken once from the page and given to every novel row.
-		write=Analyze.StrTags(str,ini["writer","name"]);
-		write=System.Text.RegularExpressions.Regex.Replace(write,"<.*?>|&.*?;","");
+		writerName=Analyze.StrTags(str,ini["writer","name"]);
+		writerName=System.Text.RegularExpressions.Regex.Replace(writerName,"<.*?>|&.*?;","");
 		lb1.Items.Clear();
 		lb1.ClearSelected();
 		lb1.BeginUpdate();
@@ -308,7 +308,7 @@ class Writer : Form{
 				}
 				var mh=System.Text.RegularExpressions.Regex.Match(ls[1],"(短編|連載|完結)");
 				type[cc]=mh.Value;
-				writer[cc]=write;
+				writer[cc]=writerName;
 				cc++;
 			}
 		}

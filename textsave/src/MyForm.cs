@@ -15,21 +15,21 @@ class MyForm : Form {
 		string[] files;
 		files = System.IO.Directory.GetFiles(dirpath,"*.ini");
 		foreach (var file in files) {
-			string xml;
-			xml = SetFile.load(file,"Shift_JIS");
+			string text;
+			text = SetFile.load(file,"Shift_JIS");
 			// Replace is plain text, so the keys are also changed inside values or longer words.
-			xml = xml.Replace("sauce","source");
-			xml = xml.Replace("histry","history");
-			SetFile.sSave(file,xml);
+			text = text.Replace("sauce","source");
+			text = text.Replace("histry","history");
+			SetFile.sSave(file,text);
 		}
 		dirpath = Program.folder+@"\text";
 		files = System.IO.Directory.GetFiles(dirpath,"*.ini");
 		foreach (var file in files) {
-			string xml;
-			xml = SetFile.load(file,"Shift_JIS");
-			xml = xml.Replace("sauce","source");
-			xml = xml.Replace("histry","history");
-			SetFile.sSave(file,xml);
+			string text;
+			text = SetFile.load(file,"Shift_JIS");
+			text = text.Replace("sauce","source");
+			text = text.Replace("histry","history");
+			SetFile.sSave(file,text);
 		}
 		dirpath = Program.folder+@"\storage";
 		// Only direct subfolders of storage are scanned. Files in storage itself or nested deeper
@@ -38,11 +38,11 @@ class MyForm : Form {
 		foreach (var stoDirectory in stoDirectories) {
 			files = System.IO.Directory.GetFiles(stoDirectory,"*.ini");
 			foreach (var file in files) {
-				string xml;
-				xml = SetFile.load(file,"Shift_JIS");
-				xml = xml.Replace("sauce","source");
-				xml = xml.Replace("histry","history");
-				SetFile.sSave(file,xml);
+				string text;
+				text = SetFile.load(file,"Shift_JIS");
+				text = text.Replace("sauce","source");
+				text = text.Replace("histry","history");
+				SetFile.sSave(file,text);
 			}
 		}
 	}
