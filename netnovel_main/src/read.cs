@@ -210,31 +210,31 @@ class MarkRead3 : System.Windows.Forms.Form {	//履歴一覧から読み上げ
             ini["startup","mode"]="3";
             ini["startup","mark"]="1";
             ini=new IniFile(file);
-            string[] tmp=new string[]{"\r\n"};
-            String[] tmp2=buf.Split(tmp,System.StringSplitOptions.None);
+            string[] separator=new string[]{"\r\n"};
+            String[] items=buf.Split(separator,System.StringSplitOptions.None);
             // Each history line is one entry in the same order as the list box, so the selected
             // index also indexes this split array; entries never contain CR/LF because they came
             // from single INI values.
-            string work=tmp2[idx];
+            string picked=items[idx];
             // Moving the picked entry to the front: blank its old slot, rejoin, and prepend it.
             // With history A,B,C and C picked, the result is "C\r\nA\r\nB\r\n\r\n" before
             // trimming; the second Split drops the blank slot wherever it stands.
-            tmp2[idx]="";
-            buf=string.Join("\r\n",tmp2);
-            buf=work+"\r\n"+buf;
+            items[idx]="";
+            buf=string.Join("\r\n",items);
+            buf=picked+"\r\n"+buf;
             // TrimEnd removes the trailing line breaks left by the blanked slot and by the final
             // "\r\n" appended in add(), so the next Split yields no trailing empty entry when the
             // blank was last.
             buf=buf.TrimEnd();
-            tmp2=buf.Split(tmp,System.StringSplitOptions.RemoveEmptyEntries);
-            int count=tmp2.Length;
+            items=buf.Split(separator,System.StringSplitOptions.RemoveEmptyEntries);
+            int count=items.Length;
             // At most ten history keys are written back, matching the ten slots that add() reads.
             if(count>10){
                 count=10;
             }
             // Slots beyond count are cleared, so no older value stays in a higher-numbered key.
             for(int i=0;i<10;i++){
-                ini["history",(i+1).ToString()]=i<count?tmp2[i]:"";
+                ini["history",(i+1).ToString()]=i<count?items[i]:"";
             }
             Execute.kill("URLDownload.exe");
             string exe=current+"\\netnovel_reading2.exe";
